@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FadeOut : MonoBehaviour {
+	public bool repeat = true;
+	public float duration = 1;
+	public float alpha = 1;
+	public int count;
+
+	private float time;
+
+	// Use this for initialization
+	void Start () {
+		SetAlpha (alpha);
+	}
+
+	// Update is called once per frame
+	void Update () {
+		if (repeat == false && time >= duration) {
+			return;
+		}
+		time += Time.deltaTime;
+		// Alpha starts at 1 by default and drops by 1/duration per second, so it reaches about 0
+		// at duration.
+		if (time < duration)
+			alpha -= Time.deltaTime / duration;
+		else {
+			if (repeat)
+				time = 0;
+			alpha = 0;
+
+		}
+		SetAlpha (alpha);
+	}
+
+	void SetAlpha(float rate){
+		GetComponent<CanvasRenderer>().SetAlpha (rate);
+	}
+}

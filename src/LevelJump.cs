@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class LevelJump : MonoBehaviour {
+    private void OnTriggerEnter(Collider other) {
+        if (!GameController.Instance.IsPlaying()) return;
+
+        var player = GameController.Instance.FindPlayer(other.gameObject);
+        if (player == null) return;
+        if (player.IsJumping) return;
+
+        StageManager.Instance.Generate(1, 0.5f);
+
+        Player.Instance.spline.autoFollow = false;
+        Player.Instance.spline.computer = StageManager.Instance.GetNextMap();
+
+        Player.Instance.StageJump();
+        Player.Instance.LevelUp();
+
+        // 진동
+        if (player == Player.Instance)
+            dcUtil.Vibrate(VibrateLevel.Medium);
+    }
+}
