@@ -26,11 +26,11 @@ public class AreaGimmickTrigger : MonoBehaviour
             dcUtil.Log("dead");
             if (isPlayer)
             {
-                GameLogic.Instance.Dead();
+                GameLogic.Instance.Dead(true);
             }
             else
             {
-                p.Dead();
+                p.Dead(true);
             }
         }
     }

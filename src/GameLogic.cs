@@ -127,7 +127,7 @@ public class GameLogic : MonoSingleton<GameLogic>
             {
                 dcUtil.Log("spline.onEndReached");
 
-                StageManager.Instance.Generate(maxr: 1, prob: 0f);
+                StageManager.Instance.Generate(1, 0f);
                 Player.Instance.spline.computer = StageManager.Instance.GetNextMap();
                 Player.Instance.spline.Restart(0);   // End에 딱 떨어지면 체크가 이루어지지 않아서 onEndReached가 호출되지 않음
                 Player.Instance.LevelUp();

@@ -60,7 +60,7 @@ public class MsgBox : MonoBehaviour
         }
     }
 
-    public void Show(string msg, Action yes, Action no)
+    public void Show(string msg, Action yes = null, Action no = null)
     {
         if (text)
             text.text = msg;

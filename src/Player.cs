@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class Player : MonoBehaviour
 {
-	public enum ScoreType { BALL, REDBALL, JUMP, GOALLINE, RANK, WORD}
+	public enum ScoreType { NONE, BALL, REDBALL, JUMP, GOALLINE, RANK, WORD}
 
 	public GameObject ball;
 	public GameObject sphere;

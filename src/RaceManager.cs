@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Dreamteck.Splines;
 using UnityEngine.UI;
-using Presage;
 
 public class RaceManager : MonoSingleton<RaceManager>
 {

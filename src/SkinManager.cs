@@ -10,6 +10,7 @@ public class SkinTable
     public int key = 0;
     public int type = 0;
     public int value = 0;
+    public int refer;
     public string unlockname = "";
 
     /// <summary>
@@ -95,6 +96,47 @@ public class SkinTable
     public void ConfirmUnlock()
     {
         PlayerPrefs.SetInt(string.Format(unlockname, key), 1);
+    }
+
+    /// <summary>
+    /// A negative id (the default) checks this entry's own key; unlocked only when the stored value
+    /// is exactly 1.
+    /// </summary>
+    public bool IsUnlocked(int id=-1)
+    {
+        string levelname = string.Format("SKIN_{0}", id < 0 ? key:id);
+        int level = PlayerPrefs.GetInt(levelname, 0);
+        return level == 1;
+    }
+
+    /// <summary>
+    /// The default is 0, so a skin with no stored alarm counts as alarmed.
+    /// </summary>
+    public bool isAlarmed()
+    {
+        string strAlarm = string.Format("SKINALARM_{0}", key);
+        int alarm = PlayerPrefs.GetInt(strAlarm);
+        return alarm == 0;
+    }
+
+    public bool IsBoughtSkin()
+    {
+        string levelname = string.Format("BUYSKIN_{0}", key);
+        int level = PlayerPrefs.GetInt(levelname, 0);
+        return level == 1;
+    }
+
+    public void SetBoughtSkin()
+    {
+        string levelname = string.Format("BUYSKIN_{0}", key);
+        PlayerPrefs.SetInt(levelname, 1);
+        // Saved at once so a purchase survives a crash.
+        PlayerPrefs.Save();
+    }
+
+    public void RequestLock()
+    {
+        ++refer;
     }
 }
 

@@ -514,7 +514,7 @@ public class StageManager: MonoSingleton<StageManager>
 		this.lastGenerateMap = map;
 	}
 
-	public void GenerateChallengeMap(SplineComputer[] prefabs, int count, Action callback)
+	public void GenerateChallengeMap(SplineComputer[] prefabs, int count, Action callback = null)
 	{
 		dcUtil.Log(string.Format("GenerateChallengeMap - prefabs:{0}, count:{1}", prefabs.Length, count));
 		StartCoroutine(GenerateChallengeMapRoutine(prefabs, count, callback));

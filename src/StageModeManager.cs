@@ -174,7 +174,7 @@ public class StageModeManager : MonoSingleton<StageModeManager>{
 			// Shows whole seconds left; the cast truncates, so 24.7 left shows as 24.
 			MonoSingleton<UI>.Instance.ingame.challengeSec.text = string.Format("{0}", (int)(curInfo.time - timer));
 			if (timer > curInfo.time) {
-				MonoSingleton<GameLogic>.Instance.Dead();
+				MonoSingleton<GameLogic>.Instance.Dead(false);
 				MonoSingleton<UI>.Instance.challengeFail.textFail.text = "超时";
 			}
 		}

@@ -33,7 +33,7 @@ public class UIFade : MonoBehaviour {
 		loadingText.DOFade(1f, duration);
     }
 
-    public void Out(float duration) {
+    public void Out(float duration = 0.5f) {
         gameObject.SetActive(true);
         panel.DOFade(1f, duration);
         loadingText.DOFade(1f, duration);

@@ -219,7 +219,7 @@ public class WordManager : MonoSingleton<WordManager>{
 			timer += Time.deltaTime;
 			MonoSingleton<UI>.Instance.ingame.challengeSec.text = string.Format("{0}", (int)(curInfo.time - timer));
 			if (timer > curInfo.time) {
-				MonoSingleton<GameLogic>.Instance.Dead();
+				MonoSingleton<GameLogic>.Instance.Dead(false);
 				MonoSingleton<UI>.Instance.challengeFail.textFail.text = "超时";
 			}
 		}

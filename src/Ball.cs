@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Ball : MonoBehaviour
+{
+    public AvoidArea avoidArea;
+
+    public void Start()
+    {
+    }
+}
