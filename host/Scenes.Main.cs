@@ -27,9 +27,15 @@ public static partial class Scenes
         Add<GameStateInGame>(gc);
         Add<GameStateEnd>(gc);
         Add<UIABTest>(Obj("UIABTest"), a => a.panel = Obj("Panel", a.transform, active: false));
-        BuildUI();
+        var ui = BuildUI();
+        ChallengeData(ui);
+        ShopData(ui);
         FillScene();
     }
+
+    // Scene data for the challenge modes (Scenes.Challenges.cs) and for the shops, lists and wheel (Scenes.Shop.cs).
+    static partial void ChallengeData(UI ui);
+    static partial void ShopData(UI ui);
 
     static void BuildTails()
     {
@@ -55,8 +61,6 @@ public static partial class Scenes
             p.sphere = sphere;
             p.sphere_white = Obj("SphereWhite", ball.transform);
             p.sphere_white.AddComponent<MeshRenderer>();
-            p.fxPlayerStageJump = Asset(Obj("FxPlayerStageJump"));
-            p.fxPlayerStageJump.AddComponent<ParticleSystem>();
             p.baseCamera = Obj("BaseCamera", root.transform).AddComponent<Camera>();
         });
     }
@@ -78,11 +82,11 @@ public static partial class Scenes
         return Add<T>(go);
     }
 
-    static void BuildUI()
+    static UI BuildUI()
     {
         var canvas = Obj("UI", ui: true);
         var t = canvas.transform;
-        Add<UI>(canvas, u =>
+        return Add<UI>(canvas, u =>
         {
             u.ready = u.readyNew = u.ready_BestScoreUIClassic = Page<UIReady>(t, "ready");
             u.simpleReady = Page<UISimpleReady>(t, "simpleReady");

@@ -76,12 +76,13 @@ public static partial class Scenes
         if (lanes[0] == "GATE")
         {
             var gate = At(Obj("GateLR", map, tag: "GateLR"), 0, 0, z);
-            Add<Gate>(gate, g =>
+            // Markers carry only the settings Map.Init copies; they are not filled.
+            var g = gate.AddComponent<Gate>();
             {
                 foreach (var part in new[] { "Gate", "CubeL", "CubeR" }) Obj(part, gate.transform).AddComponent<MeshRenderer>();
                 (g.gate, g.cubeL, g.cubeR) = (gate.transform.GetChild(0).gameObject, gate.transform.GetChild(1).gameObject, gate.transform.GetChild(2).gameObject);
                 g.moveDuration = 0;
-            });
+            }
             return;
         }
         GameObject group = null;
@@ -89,7 +90,7 @@ public static partial class Scenes
         {
             string code = lanes[i];
             if (code == null) continue;
-            if (code == "C") { Add<CoinLR>(At(Obj("CoinLR", map), laneX[i], 0, z), c => { c.widthPosition = i - 1; c.moveDuration = 0; }); continue; }
+            if (code == "C") { var coin = At(Obj("CoinLR", map), laneX[i], 0, z).AddComponent<CoinLR>(); coin.widthPosition = i - 1; coin.moveDuration = 0; continue; }
             if (code == "X") { At(Obj("Obstacle", map), laneX[i], 0, z); continue; }
             if (code == "D") { At(Obj("Dash", map), laneX[i], 0, z); continue; }
             bool jump = code[0] == 'J';

@@ -91,6 +91,7 @@ public static partial class Scenes
         if (!typeof(Component).IsAssignableFrom(ft) && ft != typeof(GameObject)) { var a = (Object)Activator.CreateInstance(ft, true); a.name = name; return a; }
         bool ui = typeof(Graphic).IsAssignableFrom(ft) || typeof(Selectable).IsAssignableFrom(ft) || ft == typeof(ScrollRect) || ft == typeof(RectTransform) || typeof(TMPro.TMP_Text).IsAssignableFrom(ft);
         var go = Obj(name, parent, ui: ui);
+        if (name.StartsWith("fx")) FxShape(go);
         if (ft == typeof(GameObject)) return go;
         if (typeof(Transform).IsAssignableFrom(ft)) return go.transform;
         var type = ft == typeof(Renderer) ? typeof(MeshRenderer) : ft == typeof(Graphic) ? typeof(Image) : ft == typeof(Collider) ? typeof(BoxCollider) : ft;
@@ -122,6 +123,7 @@ public static partial class Scenes
                 if (f.Name.StartsWith("fx"))
                 {
                     var go = Obj(f.Name);
+                    FxShape(go);
                     var comp = go.AddComponent(f.FieldType);
                     Fill(comp, true);
                     f.SetValue(c, Engine.MakePrefab(comp));
@@ -129,6 +131,16 @@ public static partial class Scenes
                 else f.SetValue(c, Placeholder(f.FieldType, f.Name, c.transform, false));
             }
         }
+    }
+
+    /// <summary>Effects are read as a renderer, a particle system and a first child holding a text.</summary>
+    static void FxShape(GameObject go)
+    {
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<ParticleSystem>();
+        var text = Obj("Text", go.transform, ui: true);
+        text.AddComponent<Text>();
+        text.AddComponent<ParticleSystem>();
     }
 
     static SplineComputer Spline(GameObject go, params Vector3[] points)
