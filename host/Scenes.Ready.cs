@@ -14,10 +14,10 @@ public static partial class Scenes
         var sdk = Obj("DalmevanSauce");
         Add<DalmevanSauceBehaviour>(sdk);
         Add<Requests>(sdk);
+        Add<IAPPurchase>(sdk);
 
         var rc = Obj("ReadyController", ui: true);
         Add<ReadyController>(rc, r => r.newLoadingScreen = Obj("newLoadingScreen", rc.transform, active: false));
-        Add<IAPPurchase>(rc);
 
         BuildStageManager();
         BuildObjectManager();

@@ -14,8 +14,13 @@ public static class DalmevanSauce
     private const string kPremium = "DalmevanSauce_Premium";
 
     #region Ads
+    /// <summary>
+    /// A premium player (remove_ads bought) gets no banner.
+    /// </summary>
     public static void ShowBanner(Action<float> onBannerDisplayed = null)
     {
+        if (IsPremium())
+            return;
         DalmevanAds.ShowBanner(onBannerDisplayed);
     }
 
@@ -112,10 +117,14 @@ public static class DalmevanSauce
         return PlayerPrefs.GetInt(kPremium, 0) == 1;
     }
 
+    /// <summary>
+    /// Called by the game only after a remove_ads purchase; banners and interstitials stop.
+    /// </summary>
     public static void EnablePremium()
     {
         PlayerPrefs.SetInt(kPremium, 1);
         PlayerPrefs.Save();
+        DalmevanAds.DisableBannerAndInterstitial();
     }
 
     /// <summary>

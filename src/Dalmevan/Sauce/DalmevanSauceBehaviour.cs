@@ -16,10 +16,11 @@ public class DalmevanSauceBehaviour : MonoBehaviour
 
     void Awake()
     {
-        // Only the first instance is kept.
+        // Only the first instance is kept. A duplicate (the "Ready" scene loaded again) goes at once,
+        // before its other components wake: its Requests would take over and then be destroyed.
         if (_instance != null && _instance != this)
         {
-            Destroy(gameObject);
+            DestroyImmediate(gameObject);
             return;
         }
 

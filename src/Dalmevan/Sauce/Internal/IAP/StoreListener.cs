@@ -12,6 +12,7 @@ namespace Dalmevan.Sauce.Internal.IAP
 
         private IStoreController _controller;
         private IExtensionProvider _extensions;
+        private bool _restoring;
 
         public StoreListener()
         {
@@ -49,7 +50,7 @@ namespace Dalmevan.Sauce.Internal.IAP
         public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
         {
             DalmevanLog.Log(TAG, "ProcessPurchase: " + e.purchasedProduct.definition.id);
-            DalmevanIAP.ProcessPurchase(e.purchasedProduct, false);
+            DalmevanIAP.ProcessPurchase(e.purchasedProduct, _restoring);
             return PurchaseProcessingResult.Complete;
         }
 
@@ -85,8 +86,10 @@ namespace Dalmevan.Sauce.Internal.IAP
                 return;
             }
 
+            _restoring = true;
             _extensions.GetExtension<IAppleExtensions>().RestoreTransactions(ok =>
             {
+                _restoring = false;
                 DalmevanLog.Log(TAG, "RestoreTransactions: " + ok);
                 if (!ok)
                 {
