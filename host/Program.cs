@@ -44,14 +44,18 @@ public static class Program
         }
     }
 
-    /// <summary>Calls a public method on the live scene object of that type, the active one where there are several.</summary>
+    /// <summary>Calls a public method on the live scene object of that type, the active one where there are several
+    /// (Type[N]: the N-th active one).</summary>
     public static object Click(string target, params string[] args)
     {
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+        int nth = 0, bracket = typeName.IndexOf('[');  // Type[N]: the N-th active object of that type, e.g. the N-th list node
+        if (bracket > 0) { nth = int.Parse(typeName.Substring(bracket + 1).TrimEnd(']')); typeName = typeName.Substring(0, bracket); }
         var type = typeof(GameController).Assembly.GetType(typeName) ?? throw new ArgumentException("no type " + typeName);
         var objects = Engine.FindAll(type, true).ToList();
-        var obj = objects.FirstOrDefault(o => o.gameObject.activeInHierarchy) ?? objects.FirstOrDefault()
+        var obj = nth > 0 ? objects.Where(o => o.gameObject.activeInHierarchy).ElementAtOrDefault(nth - 1)
+            : objects.FirstOrDefault(o => o.gameObject.activeInHierarchy) ?? objects.FirstOrDefault()
             ?? throw new ArgumentException("no live " + typeName);
         var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.HasDefaultValue) <= args.Length && m.GetParameters().Length >= args.Length)
@@ -86,7 +90,8 @@ public static class Program
         var info = GameInfo.Instance;
         sb.AppendLine($"scene {Engine.ActiveScene} state {state} mode {GameLogic.gameMode}" +
             (info == null ? "" : $" score {(int)info.Score} best {info.BestScore} coins {info.Coin} lives {info.ReviveLife}") +
-            (Player.Instance == null ? "" : $" track {Player.Instance.Track} colour {Player.Instance.sphere.tag} live {Player.Instance.IsLive}"));
+            (Player.Instance == null ? "" : $" track {Player.Instance.Track} colour {Player.Instance.sphere.tag} live {Player.Instance.IsLive}") +
+            (SkinManager.Instance == null ? "" : $" skin {SkinManager.Instance.skinId} road {RoadManager.Instance.roadId} tail {TailManager.Instance?.tailId}"));
         return sb.ToString();
     }
 }

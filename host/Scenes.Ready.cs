@@ -106,7 +106,7 @@ public static partial class Scenes
         var wordObject = Obj("WordObject", tag: "WordObject");
         Box<BoxCollider>(wordObject);
         Add<AreaGimmickTrigger>(wordObject);
-        Add<WordObject>(wordObject);
+        Add<WordObject>(wordObject, w => w.character = "A");
         Add<Ball>(wordObject);
         Asset(wordObject);
         var coin = Obj("CoinLR");
@@ -133,7 +133,7 @@ public static partial class Scenes
         var obstacleLR = Obj("ObstacleLR", tag: "ObstacleLR");
         Add<ObstacleLR>(obstacleLR, o => o.prefab = Asset(Killer("ObstacleModel")));
         var wordLR = Obj("WordLR", tag: "WordLR");
-        Add<WordLR>(wordLR, w => w.wordObject = wordObject);
+        Add<WordLR>(wordLR, w => { w.wordObject = wordObject; w.character = "A"; });
 
         Add<ObjectManager>(Obj("ObjectManager"), m =>
         {
