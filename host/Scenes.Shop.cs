@@ -20,6 +20,11 @@ public static partial class Scenes
         ui.skinNew.dailyBtns = buttons.Where(b => b.info.isHiddenSkin).ToList();
         ui.skinNew.skinBtns = buttons.Where(b => !b.info.isHiddenSkin).ToList();
 
+        // The daily hidden skin popup: a slot a day, its icon in a child "Image" and its day label, at the paths the popup uses.
+        var daily = ui.dailyHiddenSkinPopup;
+        daily.skin = Enumerable.Range(1, 6).Select(d => Path(daily.transform, $"Box/ImageSkin{d}/Image").AddComponent<Image>().transform.parent.gameObject.AddComponent<Image>()).ToArray();
+        daily.day = Enumerable.Range(1, 6).Select(d => Path(daily.transform, $"Box/ImageSkin{d}/Day{d}").AddComponent<Text>()).ToArray();
+
         // The wheel: six slots 60 degrees apart, each with its reward and its weight in the draw.
         var w = ui.wheelOfFortune;
         w.wheel = Obj("Wheel", w.transform);
