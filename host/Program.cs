@@ -44,8 +44,7 @@ public static class Program
         }
     }
 
-    /// <summary>Calls a public method on the live scene object of that type, the active one where there are several
-    /// (Type[N]: the N-th active one).</summary>
+    /// <summary>Calls a public method on the live scene object of that type, the active one where there are several.</summary>
     public static object Click(string target, params string[] args)
     {
         int dot = target.LastIndexOf('.');
