@@ -218,6 +218,7 @@ public class GameLogic : MonoSingleton<GameLogic>
             case GameMode.SPEED: SpeedManager.Instance.OnStart(); break;
             case GameMode.RACE: RaceManager.Instance.OnStart(); break;
             case GameMode.WORD: WordManager.Instance.OnStart(); break;
+            case GameMode.TWOTRACK: TwoTrackManager.Instance.OnStart(); break;
         }
     }
 
