@@ -1,6 +1,7 @@
 // Challenge scene data in "Main": each mode manager's stage maps, the race AI, the word letters, the stage-mode end and
 // the challenge map's buttons. Every stage piece is short and straight: the centre lane is the way through (red balls,
-// red jump boxes, letters, dash pads) and a ball of another colour waits beside it, so steering off the centre dies.
+// red jump boxes, letters, dash pads); a ball of another colour waits on the left, so steering left dies, and the right
+// lane is empty, so steering right scores nothing (a timed stage runs out of time).
 using System.Linq;
 using Dreamteck.Splines;
 using TMPro;
@@ -23,8 +24,8 @@ public static partial class Scenes
 
     static partial void ChallengeData(UI ui)
     {
-        var lane = Piece("StageLane", Rows("G", "R", "G"));
-        var jumps = Piece("StageJumps", Rows("G", "JR", "G"));
+        var lane = Piece("StageLane", Rows("G", "R", null));
+        var jumps = Piece("StageJumps", Rows("G", "JR", null));
         var dashes = Piece("StageDashes", Enumerable.Range(1, 23).Select(i => (i * 10f, L(null, "D", null))).ToArray());
 
         var classic = Manager<ClassicManager>();
@@ -86,7 +87,7 @@ public static partial class Scenes
         for (int i = 0; i < word.Length; i++)
         {
             float z = 30 + i * 40;
-            Row(go.transform, z, L("G", null, "G"));
+            Row(go.transform, z, L("G", null, null));
             // A marker carries only what Map.Init copies onto the pooled WordObject.
             var letter = At(Obj("WordObject", go.transform), 0, 0, z).AddComponent<WordObject>();
             letter.character = word.Substring(i, 1);

@@ -23,11 +23,11 @@ public class ChallengeTests : GameTest
         Assert.True(GameController.Instance.IsPlaying());
     }
 
-    /// <summary>A drag of 0.04 of the screen takes the ball off the centre lane.</summary>
-    static void SteerAside()
+    /// <summary>A drag of 0.04 of the screen takes the ball off the centre lane: left onto green balls, right to an empty lane.</summary>
+    static void SteerAside(float dx = -0.04f)
     {
         Wait(0.1f);
-        Press(0.5f); Wait(0.05f); Move(0.54f); Wait(0.05f); Release();
+        Press(0.5f); Wait(0.05f); Move(0.5f + dx); Wait(0.05f); Release();
     }
 
     [Fact]
@@ -101,6 +101,24 @@ public class ChallengeTests : GameTest
         Assert.True(Ui.ready.gameObject.activeSelf);
         Assert.True(Ui.challengeMap.gameObject.activeSelf);
         Assert.Equal(1, GameInfo.Instance.LastChallengeStage);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ClassicTimedStageFailsWhenTheTimeRunsOut()
+    {
+        PlayerPrefs.SetInt("LastChallengeStage", 3);
+        ToReadyScreen();
+        PlayStage(3);
+        SteerAside(0.04f);
+        Wait(19.5f);
+        Assert.Equal("10", Ui.ingame.challengeSec.text);
+        Assert.True(Player.Instance.IsLive);
+        Wait(13);
+        Assert.Equal(0, GameInfo.Instance.Score);
+        Assert.True(Ui.challengeFail.gameObject.activeSelf);
+        Assert.Equal("游戏结束", Ui.challengeFail.textFail.text);
+        Assert.Equal(0, PlayerPrefs.GetInt("CLASSIC_3"));
         NoErrors();
     }
 
