@@ -71,7 +71,7 @@ public static partial class Scenes
         Add<ClassicManager>(Obj("ClassicManager"));
         Add<SpeedManager>(Obj("SpeedManager"));
         Add<RaceManager>(Obj("RaceManager"));
-        Add<WordManager>(Obj("WordManager"), w => w.characters = new[] { Asset(Obj("A")) });
+        Add<WordManager>(Obj("WordManager"));
         Add<TwoTrackManager>(Obj("TwoTrackManager"));
         Add<StageModeManager>(Obj("StageModeManager"));
     }
