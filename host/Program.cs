@@ -34,14 +34,21 @@ public static class Program
         switch (words[0])
         {
             case "wait": Engine.Run(Num(1)); return "";
-            case "press": Engine.SetMouse(Num(1), true); Engine.Frame(); return "";
-            case "move": Engine.SetMouse(Num(1), true); Engine.Frame(); return "";
-            case "release": Engine.SetMouseHeld(false); Engine.Frame(); return "";
+            case "press": Engine.SetMouse(Num(1), true); InputFrames(); return "";
+            case "move": Engine.SetMouse(Num(1), true); InputFrames(); return "";
+            case "release": Engine.SetMouseHeld(false); InputFrames(); return "";
             case "key": Engine.PressKey(Enum.Parse<KeyCode>(words[1])); Engine.Frame(); return "";
             case "click": Click(words[1], words.Skip(2).ToArray()); return "";
             case "show": return Show();
             default: return "! unknown command " + words[0] + "\n";
         }
+    }
+
+    /// <summary>Runs frames until the next physics step, where the ball reads the mouse (one frame, or a few when time is slowed).</summary>
+    static void InputFrames()
+    {
+        int steps = Engine.FixedSteps;
+        for (int i = 0; i < 60 && (i == 0 || (steps == Engine.FixedSteps && Time.timeScale > 0)); i++) Engine.Frame();
     }
 
     /// <summary>Calls a public method on the live scene object of that type, the active one where there are several.</summary>

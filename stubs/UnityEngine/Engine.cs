@@ -26,6 +26,7 @@ namespace StandIn
         static float fixedAccumulator;
 
         public static string ActiveScene { get; private set; } = "";
+        public static int FixedSteps { get; private set; }
         public static bool QuitRequested { get; set; }
         public static readonly List<string> Errors = new List<string>();
 
@@ -219,6 +220,7 @@ namespace StandIn
             while (fixedAccumulator >= step - 1e-6f)
             {
                 fixedAccumulator -= step;
+                FixedSteps++;
                 UnityEngine.Time.deltaTime = step;
                 ForEachLive("FixedUpdate");
                 Physics();
