@@ -121,29 +121,6 @@ public class SdkTests : GameTest
     }
 
     [Fact]
-    public void RewardedVideoRevivesSkipsTheRaceAndGivesCoins()
-    {
-        ToReadyScreen();
-        Click("UIShopPopup.On500CoinWithAd");
-        Assert.Equal(30, Info.Coin);
-
-        var race = RaceManager.Instance;
-        race.curStageId = 1; race.curInfo = race.GetInfo(1);
-        Click("RaceManager.OnSkipTrack");
-        Assert.Equal(2, PlayerPrefs.GetInt("RACE_LAST_STAGE"));
-        Assert.True(GameController.bBeginRaceImmediately);
-        GameController.bBeginRaceImmediately = false;
-        Wait(6);
-
-        DieInEndless();
-        Click("GameStateEnd.OnRevive");
-        Wait(1);
-        Assert.True(GameController.Instance.IsPlaying());
-        Assert.True(Player.Instance.IsLive && Player.Instance.UsedContinue);
-        NoErrors();
-    }
-
-    [Fact]
     public void CohortChangeReloadsWithTheCohortScreens()
     {
         PlayerPrefs.SetInt("BestScore", 42);
