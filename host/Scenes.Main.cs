@@ -62,7 +62,6 @@ public static partial class Scenes
             p.sphere_white = Obj("SphereWhite", ball.transform);
             p.sphere_white.AddComponent<MeshRenderer>();
             p.baseCamera = Obj("BaseCamera", root.transform).AddComponent<Camera>();
-            p.fxGainPoint = Asset(Add<FxGainStar>(Obj("FxGainPoint", ui: true)));
         });
     }
 

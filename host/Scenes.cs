@@ -118,8 +118,7 @@ public static partial class Scenes
             foreach (var (c, f) in refs)
             {
                 if (f.GetValue(c) is Object o && o != null) continue;
-                var found = Engine.FindAll(f.FieldType, true).FirstOrDefault(x => x != c);
-                if (found != null) { f.SetValue(c, found); continue; }
+                // Effects are prefabs of their own; any other field points at the scene object of its type.
                 if (f.Name.StartsWith("fx"))
                 {
                     var go = Obj(f.Name);
@@ -127,8 +126,10 @@ public static partial class Scenes
                     var comp = go.AddComponent(f.FieldType);
                     Fill(comp, true);
                     f.SetValue(c, Engine.MakePrefab(comp));
+                    continue;
                 }
-                else f.SetValue(c, Placeholder(f.FieldType, f.Name, c.transform, false));
+                var found = Engine.FindAll(f.FieldType, true).FirstOrDefault(x => x != c);
+                f.SetValue(c, found != null ? found : Placeholder(f.FieldType, f.Name, c.transform, false));
             }
         }
     }
