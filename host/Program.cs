@@ -60,8 +60,8 @@ public static class Program
         if (bracket > 0) { nth = int.Parse(typeName.Substring(bracket + 1).TrimEnd(']')); typeName = typeName.Substring(0, bracket); }
         var type = typeof(GameController).Assembly.GetType(typeName) ?? throw new ArgumentException("no type " + typeName);
         var objects = Engine.FindAll(type, true).ToList();
-        var obj = nth > 0 ? objects.Where(o => o.gameObject.activeInHierarchy).ElementAtOrDefault(nth - 1)
-            : objects.FirstOrDefault(o => o.gameObject.activeInHierarchy) ?? objects.FirstOrDefault()
+        var obj = (nth > 0 ? objects.Where(o => o.gameObject.activeInHierarchy).ElementAtOrDefault(nth - 1)
+            : objects.FirstOrDefault(o => o.gameObject.activeInHierarchy) ?? objects.FirstOrDefault())
             ?? throw new ArgumentException("no live " + typeName);
         var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.HasDefaultValue) <= args.Length && m.GetParameters().Length >= args.Length)
