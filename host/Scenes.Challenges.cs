@@ -79,38 +79,18 @@ public static partial class Scenes
 
     static SplineComputer WordPiece(string name, string word)
     {
-        var go = Obj(name);
-        var sc = Spline(go, new Vector3(0, 0, 0), new Vector3(0, 0, PieceLength / 2), new Vector3(0, 0, PieceLength));
-        go.AddComponent<PathGenerator>().size = 4f;
-        go.AddComponent<MeshRenderer>();
-        Add<Map>(go, m => { m.minimapId = 1; m.laneCount = 3; });
+        var sc = Road(name, null);
         for (int i = 0; i < word.Length; i++)
         {
             float z = 30 + i * 40;
-            Row(go.transform, z, L("G", null, null));
+            Row(sc.transform, z, L("G", null, null));
             // A marker carries only what Map.Init copies onto the pooled WordObject.
-            var letter = At(Obj("WordObject", go.transform), 0, 0, z).AddComponent<WordObject>();
+            var letter = At(Obj("WordObject", sc.transform), 0, 0, z).AddComponent<WordObject>();
             letter.character = word.Substring(i, 1);
             letter.colorType = ColorType.RED;
         }
         return Asset(sc);
     }
 
-    static AI AIRacer()
-    {
-        var root = Obj("AI");
-        root.AddComponent<SplineFollower>();
-        var ball = Obj("Ball", root.transform);
-        var sphere = Obj("PlayerSphere", ball.transform, tag: "Red");
-        sphere.AddComponent<SphereCollider>().radius = 0.5f;
-        sphere.AddComponent<Rigidbody>();
-        return Add<AI>(root, a =>
-        {
-            a.ball = ball;
-            a.sphere = sphere;
-            a.textRank = Obj("Rank", root.transform).AddComponent<TextMeshPro>();
-            a.sphere_white = Obj("SphereWhite", ball.transform);
-            a.sphere_white.AddComponent<MeshRenderer>();
-        });
-    }
+    static AI AIRacer() => Racer<AI>("AI", a => a.textRank = Obj("Rank", a.transform).AddComponent<TextMeshPro>());
 }

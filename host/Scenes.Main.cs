@@ -47,21 +47,25 @@ public static partial class Scenes
         Add<TailManager>(Obj("TailManager"), m => m.list = tails);
     }
 
-    static void BuildPlayer()
+    static void BuildPlayer() => Racer<Player>("Player", p => p.baseCamera = Obj("BaseCamera", p.transform).AddComponent<Camera>());
+
+    /// <summary>A racer (the player or an AI): it follows the spline; its ball is steered sideways, and the sphere
+    /// under it, named PlayerSphere, carries the colour tag, the collider and the Rigidbody.</summary>
+    static T Racer<T>(string name, System.Action<T> set) where T : Player
     {
-        var root = Obj("Player");
+        var root = Obj(name);
         root.AddComponent<SplineFollower>();
         var ball = Obj("Ball", root.transform);
         var sphere = Obj("PlayerSphere", ball.transform, tag: "Red");
         sphere.AddComponent<SphereCollider>().radius = 0.5f;
         sphere.AddComponent<Rigidbody>();
-        Add<Player>(root, p =>
+        return Add<T>(root, p =>
         {
             p.ball = ball;
             p.sphere = sphere;
             p.sphere_white = Obj("SphereWhite", ball.transform);
             p.sphere_white.AddComponent<MeshRenderer>();
-            p.baseCamera = Obj("BaseCamera", root.transform).AddComponent<Camera>();
+            set(p);
         });
     }
 

@@ -58,13 +58,20 @@ public static partial class Scenes
     /// <summary>A road piece: a straight spline with its pickups as children named by pool key.</summary>
     static SplineComputer Piece(string name, params (float z, string[] lanes)[] rows)
     {
+        var sc = Road(name, levelJump);
+        foreach (var (z, lanes) in rows) Row(sc.transform, z, lanes);
+        return Asset(sc);
+    }
+
+    /// <summary>A straight three-lane road, its level jump (or none) at the end; still to be filled and made a prefab.</summary>
+    static SplineComputer Road(string name, GameObject jump)
+    {
         var go = Obj(name);
         var sc = Spline(go, new Vector3(0, 0, 0), new Vector3(0, 0, PieceLength / 2), new Vector3(0, 0, PieceLength));
         go.AddComponent<PathGenerator>().size = 4f;
         go.AddComponent<MeshRenderer>();
-        Add<Map>(go, m => { m.minimapId = 1; m.laneCount = 3; m.levelJumpPrefab = levelJump; });
-        foreach (var (z, lanes) in rows) Row(go.transform, z, lanes);
-        return Asset(sc);
+        Add<Map>(go, m => { m.minimapId = 1; m.laneCount = 3; m.levelJumpPrefab = jump; });
+        return sc;
     }
 
     static readonly float[] laneX = { -1.2f, 0f, 1.2f };
