@@ -26,13 +26,13 @@ public class Coin : MonoBehaviour
         
         bool isMyCoin = p == Player.Instance;
         
-        // The coin total and gain effect go to the local player even when an AI took the coin;
-        // only sound, vibration and UI refresh are limited to the local player.
-        GameInfo.Instance.Coin++;
+        // The gain effect shows on the racer that took the coin; the coin counts, with sound,
+        // vibration and UI refresh, only for the local player.
         gameObject.SetActive(false);
-        Player.Instance.ShowGainBallFx();
+        p.ShowGainBallFx();
         if (isMyCoin)
         {
+            GameInfo.Instance.Coin++;
             SoundFx.Instance.PlayClick();
             dcUtil.Vibrate(VibrateLevel.Light);
             UI.Instance.ingame.UpdateCoin();

@@ -1232,7 +1232,7 @@ public class Player : MonoBehaviour
 		var go = MonoSingleton<ObjectManager>.Instance.GetObject ("FxPoint");
 		if (go != null) {
 			go.SetActive (true);
-			go.GetComponent<FxGainStar> ().Show (point, sphere.transform.position);
+			go.GetComponent<FxGainStar> ().Show (point, sphere.transform.position, null, false);
 			MonoSingleton<ObjectManager>.Instance.PushObject (go.name, go, 1f);
 		}
 	}
@@ -1411,6 +1411,7 @@ public class Player : MonoBehaviour
 			rollSpeed -= rollStep;
 			yield return new WaitForSeconds(0.1f);
 		}
+		ClearSpeedUpSeq();
 		spline.followSpeed = 0;
 		rollSpeed = 0;
 		useRollBall = false;

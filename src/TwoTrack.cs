@@ -204,7 +204,11 @@ public class TwoTrackManager : MonoSingleton<TwoTrackManager>{
 		GameController.bShowChallenge = true;
 		Player.Instance.ShowChallengeCompleteFx ();
 		GameInfo.LogEventChallengeComplete("CLASSIC", curStageId);
-		
+
+		if (GameInfo.Instance.UseChallengeMap)
+		{
+			GameInfo.Instance.UpdateLastChallengeStage (StageManager.Instance.challengeLastStage + 1);
+		}
 	}
 	
 	IEnumerator GoToMain(){

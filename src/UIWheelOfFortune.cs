@@ -109,9 +109,9 @@ public class UIWheelOfFortune : MonoBehaviour
 
         //handle position
         Vector3 v = rewardInfos[index].obj.transform.localRotation.eulerAngles;
-        // Adds two full turns minus the slot's own angle to the current rotation: a slot at 90°
-        // adds 630°.
-        v.z = 720f + v.z * -1;
+        // Adds two full turns minus the slot's own angle and the wheel's current angle, so the
+        // drawn slot always stops at the same place: a slot at 90° on a wheel at 0° adds 630°.
+        v.z = 720f + v.z * -1 - wheel.transform.localEulerAngles.z;
 
         Sequence seq = DOTween.Sequence();
         seq.Append(wheel.transform.DOLocalRotate(v, 0.5f, RotateMode.LocalAxisAdd));

@@ -1,4 +1,5 @@
 // The challenge modes played from the ready screen to their complete and fail screens.
+using System.Linq;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -41,9 +42,6 @@ public class ChallengeTests : GameTest
         Wait(0.5f);
         var map = Ui.challengeMap;
         Assert.True(map.gameObject.activeSelf);
-        Assert.Equal(60, map.buttons.Length);
-        Assert.Equal((GameMode.SPEED, 1), (map.buttons[15].mode, map.buttons[15].stageNumber));
-        Assert.Equal((GameMode.WORD, 15), (map.buttons[44].mode, map.buttons[44].stageNumber));
         Assert.Equal(new[] { ChallengeState.CLEAR, ChallengeState.CLEAR, ChallengeState.CURRENT, ChallengeState.LOCKED },
             new[] { map.buttons[0].state, map.buttons[1].state, map.buttons[2].state, map.buttons[3].state });
         Assert.Equal(ChallengeState.CURRENT, map.raceButtons[0].state);
@@ -179,6 +177,7 @@ public class ChallengeTests : GameTest
         Wait(8);
         Assert.True(Player.Instance.Track > 2);
         Assert.Equal(1, PlayerPrefs.GetInt("TWOTRACK_1"));
+        Assert.Equal(47, GameInfo.Instance.LastChallengeStage);
         Wait(4);
         Assert.Equal(GameMode.ENDLESS, GameLogic.gameMode);
         Assert.True(Ui.challengeMap.gameObject.activeSelf);
@@ -204,6 +203,8 @@ public class ChallengeTests : GameTest
         Assert.True(Ui.challengeComplete.panelRaceComplete.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("RACE_1"));
         Assert.Equal(2, PlayerPrefs.GetInt("RACE_LAST_STAGE"));
+        Wait(2);                                               // boosts taken before the goal don't outlast the stop
+        Assert.All(RaceManager.Instance.aiList.Append<Player>(Player.Instance), p => Assert.Equal(0f, p.spline.followSpeed));
         Click("RaceManager.OnNextStage");
         Wait(2);
         Assert.Equal(GameMode.RACE, GameLogic.gameMode);

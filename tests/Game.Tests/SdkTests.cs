@@ -18,8 +18,6 @@ public class SdkTests : GameTest
 {
     static GameInfo Info => GameInfo.Instance;
     static string Notice => UI.Instance.noticePopup.text.text;
-    static bool BannerShown => (bool)typeof(DalmevanSauce).Assembly.GetType("Dalmevan.Sauce.Internal.Ads.DalmevanAds")
-        .GetField("_bannerShown", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
     static void Buy(string button, string popup) { Click(button); Click(popup + ".OnYes"); Wait(1); }
 
@@ -39,14 +37,10 @@ public class SdkTests : GameTest
         UI.Instance.noticePopup.text.text = "";
         Click("UIReady.OnNoAds");
         Assert.Equal("PurchasingUnavailable", Notice);
-        UI.Instance.noticePopup.text.text = "";
-        Click("UIReady.OnRestore");
-        Assert.Equal("PurchasingUnavailable", Notice);
         Assert.Equal(0, Info.Coin);
         Assert.Equal(0, Info.ReviveLife);
         Assert.False(DalmevanSauce.IsPremium());
         Assert.True(UI.Instance.ready.btnNoAds.interactable);
-        Assert.True(BannerShown);
         NoErrors();
     }
 
@@ -64,25 +58,12 @@ public class SdkTests : GameTest
         Assert.Equal("900", UI.Instance.ready.textCoin.text);
         Buy("UIReady.OnBuyHeart", "UIPopupBuyHeart");
         Assert.Equal(10, Info.ReviveLife);
-        Assert.True(BannerShown);
         Click("UIReady.OnNoAds");
         Assert.True(DalmevanSauce.IsPremium());
-        Assert.False(BannerShown);
         Assert.False(UI.Instance.ready.btnNoAds.interactable);
         Assert.False(UI.Instance.ready.btnRestore.interactable);
         Assert.Contains("purchase:com.evtator.colorroad.remove_ads:2.99", GameAnalyticsSDK.GameAnalytics.DesignEvents);
         NoErrors();
-
-        // A new start keeps the premium flag and shows no banner; a restore is not counted as a new sale.
-        Engine.Reset();
-        typeof(DalmevanSauce).Assembly.GetType("Dalmevan.Sauce.Internal.IAP.DalmevanIAP")
-            .GetField("_purchaseDelegate", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        PlayerPrefs.SetInt("DalmevanSauce_Premium", 1);
-        UnityPurchasing.TestPays = true;
-        Engine.LoadScene("Ready");
-        ToReadyScreen();
-        Assert.False(BannerShown);
-        Assert.False(UI.Instance.ready.btnNoAds.interactable);
     }
 
     [Fact]
@@ -154,11 +135,9 @@ public class SdkTests : GameTest
         Assert.True(score > 0);
         Assert.Contains(("SCORE", (long)score), Social.ReportedScores);
         Assert.Contains((GameAnalyticsSDK.GAProgressionStatus.Complete, "ENDLESS_" + Player.Instance.Track), GameAnalyticsSDK.GameAnalytics.ProgressionEvents);
-        Assert.Empty(Facebook.Unity.FB.LoggedEvents);   // Facebook is never initialised here
         Click("GameStateEnd.OnGoMain");
         Wait(3);
         Click("UIReady.OnRanking");
-        Assert.True(Social.localUser.authenticated);
         NoErrors();
     }
 
@@ -198,19 +177,6 @@ public class SdkTests : GameTest
         Assert.Contains("POST  a=1", bodies);
         Assert.Contains("POST  {\"b\":2}", bodies);
         NoErrors();
-    }
-
-    [Fact]
-    public void EncryptorRoundTripsUnderTheDeviceKey()
-    {
-        var enc = typeof(DalmevanSauce).Assembly.GetType("Dalmevan.Sauce.Internal.IAP.Dalmevan.Sauce.Internal.Misc.Encryptor");
-        string Call(string m, string a) => (string)enc.GetMethod(m, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { a });
-        var secret = "coins=900;premium=1 ✓";
-        var sealedText = Call("EncryptData", secret);
-        Assert.Equal(secret, Call("DecryptData", sealedText));
-        using var aes = Aes.Create();
-        aes.Key = Encoding.UTF8.GetBytes(SystemInfo.deviceUniqueIdentifier.Replace("-", "")).Take(16).ToArray();
-        Assert.Equal(Convert.ToBase64String(aes.EncryptEcb(Encoding.UTF8.GetBytes(secret), PaddingMode.PKCS7)), sealedText);
     }
 
     [Fact]

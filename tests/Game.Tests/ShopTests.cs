@@ -195,6 +195,8 @@ public class ShopTests : GameTest
             Assert.True(wheel.panelTapToStop.activeSelf);
             Click("UIWheelOfFortune.OnTouchToStop");
             Wait(2);
+            float z = (wheel.wheel.transform.localEulerAngles.z + wheel.rewardInfos[only].obj.transform.localEulerAngles.z) % 360f;
+            Assert.True(z < 1f || z > 359f, "the drawn slot stops under the pointer: " + z);
         }
         Spin(3);                                               // 50 coins
         Assert.Equal(coins + 50, GameInfo.Instance.Coin);

@@ -60,41 +60,21 @@ namespace Dalmevan.Sauce.Internal.IAP
             DalmevanIAP.OnPurchaseFailed(product.definition.id, failureReason);
         }
 
-        /// <summary>
-        /// Before the store is initialised the purchase fails at once as unavailable.
-        /// </summary>
         public void BuyProduct(string productId)
         {
-            if (_controller == null)
-            {
-                DalmevanIAP.OnPurchaseFailed(productId, PurchaseFailureReason.PurchasingUnavailable);
-                return;
-            }
-
             _controller.InitiatePurchase(productId);
         }
 
         /// <summary>
-        /// Restored purchases come back through ProcessPurchase. A failed restore is reported as a
-        /// failed remove_ads purchase, so the player hears of it.
+        /// Restored purchases come back through ProcessPurchase.
         /// </summary>
         public void RestorePurchases()
         {
-            if (_extensions == null)
-            {
-                DalmevanIAP.OnPurchaseFailed(RemoveAdsProductId, PurchaseFailureReason.PurchasingUnavailable);
-                return;
-            }
-
             _restoring = true;
             _extensions.GetExtension<IAppleExtensions>().RestoreTransactions(ok =>
             {
                 _restoring = false;
                 DalmevanLog.Log(TAG, "RestoreTransactions: " + ok);
-                if (!ok)
-                {
-                    DalmevanIAP.OnPurchaseFailed(RemoveAdsProductId, PurchaseFailureReason.PurchasingUnavailable);
-                }
             });
         }
 
