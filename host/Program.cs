@@ -66,12 +66,23 @@ public static class Program
         var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.HasDefaultValue) <= args.Length && m.GetParameters().Length >= args.Length)
             .OrderBy(m => m.GetParameters().Length).FirstOrDefault() ?? throw new ArgumentException("no method " + target);
+        if (IsStoreAnswer(method)) throw new ArgumentException(target + " is not a button: only a paid purchase calls it");
         var ps = method.GetParameters();
         var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         var result = method.Invoke(obj, values);
         Engine.Frame();
         return result;
     }
+
+    /// <summary>
+    /// What only a paid purchase calls: the purchase delegate's members, the credits they hand on to,
+    /// and property setters such as GameInfo.Coin.
+    /// </summary>
+    static bool IsStoreAnswer(MethodInfo m) =>
+        m.IsSpecialName
+        || typeof(IPurchaseDelegate).IsAssignableFrom(m.DeclaringType) && typeof(IPurchaseDelegate).GetMethod(m.Name) != null
+        || m.DeclaringType == typeof(UIReady) && m.Name == nameof(UIReady.OnSuccessBuyCoin)
+        || m.DeclaringType == typeof(GameStateEnd) && m.Name == nameof(GameStateEnd.OnBuyReviveLifeSuccess);
 
     static object Convert(string s, Type t) =>
         t.IsEnum ? Enum.Parse(t, s) : System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);

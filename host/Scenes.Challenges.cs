@@ -26,7 +26,9 @@ public static partial class Scenes
     {
         var lane = Piece("StageLane", Rows("G", "R", null));
         var jumps = Piece("StageJumps", Rows("G", "JR", null));
-        var dashes = Piece("StageDashes", Enumerable.Range(1, 23).Select(i => (i * 10f, L(null, "D", null))).ToArray());
+        // Race: a row of red balls and one of coins, then dash pads down the centre with the side lanes left off.
+        var dashes = Piece("RaceDashes", new[] { (20f, L("R", "R", "R")), (50f, L("C", "C", "C")) }
+            .Concat(Enumerable.Range(0, 9).Select(i => (70f + i * 20f, L("d", "D", "d")))).ToArray());
 
         var classic = Manager<ClassicManager>();
         classic.stageList = Enumerable.Range(1, 15).Select(id => classic.GetInfo(id).type == 4 ? jumps : lane).ToArray();
@@ -57,7 +59,7 @@ public static partial class Scenes
             return s;
         }).ToArray();
 
-        // Race: every stage one piece of dash pads down the centre; the AI racers keep to their own lanes.
+        // Race: every stage the one piece; the AI racers steer onto its rows as their grades say.
         var race = Manager<RaceManager>();
         race.stageList = Enumerable.Range(1, 30).Select(id => Stage<StageInfo>(race, "RaceStage" + id, 65, dashes)).ToArray();
         race.aiPrefab = Asset(AIRacer());

@@ -127,6 +127,16 @@ public static partial class Scenes
             u.tryChallengePopup = Page<UIPopupTryChallenges>(t, "tryChallengePopup");
             u.shopPopup = u.newShopPopup = Page<UIShopPopup>(t, "shopPopup");
             u.noticeBanner = Page<UINotice>(t, "noticeBanner");
+            // The end screen's revive panel, hidden once the run's one revive is used.
+            var revive = Path(u.end.transform, "Panel/PanelRevive").transform;
+            u.end.panelRevive = revive.gameObject;
+            u.end.buyReviveLife = Path(revive, "ImageBuyReviveHeart");
+            Path(revive, "ImageBuyReviveHeart/Button/Text").AddComponent<Text>();
+            u.end.textCurrentReviveLife = Obj("textCurrentReviveLife", revive).AddComponent<Text>();
+            u.end.btnRevive = Obj("btnRevive", revive).AddComponent<Button>();
+            u.end.reviveTimer = Add<ActionRadial>(Obj("reviveTimer", revive));
+            u.end.reviveByLife = Obj("reviveByLife", revive);
+            u.end.reviveCoin = Obj("reviveCoin", revive);
             // The children that screens look up by path.
             Path(u.dailyHiddenSkinPopup.transform, "Box/Msg").AddComponent<Text>();
             var box = "Box/ButtonBuyHeartWithCoin/";

@@ -77,7 +77,9 @@ public static partial class Scenes
     static readonly float[] laneX = { -1.2f, 0f, 1.2f };
     static readonly Dictionary<char, string> colourOf = new Dictionary<char, string> { ['R'] = "Red", ['G'] = "Green", ['Y'] = "Yellow", ['P'] = "Purple" };
 
-    // Lane codes: R/G/Y/P a ball of that colour, JR/JG/JY/JP a jump box, C a coin, X an obstacle, D a dash pad, GATE a gate.
+    // Lane codes: R/G/Y/P a ball of that colour, JR/JG/JY/JP a jump box, C a coin, X an obstacle, D a dash pad, d a dash pad
+    // left off (the lane a race AI takes when it misses the pad), GATE a gate. A row's balls, jump boxes or dash pads stand in
+    // a tagged group placed on the spline: the race AI steers by these groups.
     static void Row(Transform map, float z, string[] lanes)
     {
         if (lanes[0] == "GATE")
@@ -99,12 +101,21 @@ public static partial class Scenes
             if (code == null) continue;
             if (code == "C") { var coin = At(Obj("CoinLR", map), laneX[i], 0, z).AddComponent<CoinLR>(); coin.widthPosition = i - 1; coin.moveDuration = 0; continue; }
             if (code == "X") { At(Obj("Obstacle", map), laneX[i], 0, z); continue; }
-            if (code == "D") { At(Obj("Dash", map), laneX[i], 0, z); continue; }
-            bool jump = code[0] == 'J';
-            group ??= At(Obj(jump ? "JumpBoxes" : "Balls", map, tag: jump ? "JumpBoxGroup" : "BallGroup"), 0, 0, z);
+            bool jump = code[0] == 'J', dash = code == "D" || code == "d";
+            group ??= Group(map, z, jump ? "JumpBoxGroup" : dash ? "DashGroup" : "BallGroup");
+            if (dash) { At(Obj("Dash", group.transform, active: code == "D"), laneX[i], 0, 0); continue; }
             var colour = colourOf[code[code.Length - 1]];
             At(Obj((jump ? "Jump_Box_" + colour : colour + "Sphere") + " (" + i + ")", group.transform), laneX[i], 0, 0);
         }
+    }
+
+    static GameObject Group(Transform map, float z, string tag)
+    {
+        var group = At(Obj(tag, map, tag: tag), 0, 0, z);
+        var at = group.AddComponent<SplinePositioner>();
+        at.computer = map.GetComponent<SplineComputer>();
+        at.SetPercent(z / PieceLength);
+        return group;
     }
 
     static string[] L(params string[] lanes) => lanes;

@@ -1,18 +1,23 @@
-// Stands in for the Facebook SDK (Facebook.Unity.FB): never initialised; app events are kept.
+// Stands in for the Facebook SDK (Facebook.Unity.FB): Init completes at once; app events are kept and logged.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Facebook.Unity
 {
     public static class FB
     {
-        // FB.Init is not stood in for, so the SDK is never initialised.
-        public static bool IsInitialized => false;
+        public static bool IsInitialized { get; private set; }
         /// <summary>App events logged, in order.</summary>
         public static readonly List<(string logEvent, float? valueToSum, Dictionary<string, object> parameters)> LoggedEvents = new List<(string, float?, Dictionary<string, object>)>();
 
-        public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null) =>
-            LoggedEvents.Add((logEvent, valueToSum, parameters));
+        public static void Init() => IsInitialized = true;
 
-        internal static void Reset() => LoggedEvents.Clear();
+        public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
+        {
+            LoggedEvents.Add((logEvent, valueToSum, parameters));
+            UnityEngine.Debug.Log("Facebook app event " + logEvent + (parameters == null ? "" : " " + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value))));
+        }
+
+        internal static void Reset() { IsInitialized = false; LoggedEvents.Clear(); }
     }
 }

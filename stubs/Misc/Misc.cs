@@ -11,9 +11,8 @@ public static class Initiate
 public static class VibrationManager
 {
     public static int Count { get; private set; }
-    public static long LastMilliseconds { get; private set; }
-    public static void Vibrate(long milliseconds) { Count++; LastMilliseconds = milliseconds; }
-    internal static void Reset() { Count = 0; LastMilliseconds = 0; }
+    public static void Vibrate(long milliseconds) { Count++; Debug.Log($"vibrate {milliseconds} ms"); }
+    internal static void Reset() => Count = 0;
 }
 
 public static class MyAdvertisementManager

@@ -112,7 +112,7 @@ namespace UnityEngine
     public partial class AudioSource : Behaviour
     {
         public int playCount;
-        public void Play() => playCount++;
+        public void Play() { playCount++; Debug.Log("sound " + name); }
     }
 
     public partial class Canvas : Behaviour { public int sortingOrder; public float scaleFactor = 1f; }

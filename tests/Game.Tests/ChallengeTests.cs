@@ -198,7 +198,9 @@ public class ChallengeTests : GameTest
     {
         ToReadyScreen();
         StartRace();
-        Wait(7);
+        Wait(1);                                               // the AI racers leave their start lanes (2 aside) for the row of balls
+        Assert.All(RaceManager.Instance.aiList, a => Assert.InRange(a.ball.transform.localPosition.x, -1.2f, 1.2f));
+        Wait(6);
         Assert.Equal(1, Player.Instance.Rank);
         Assert.True(Ui.challengeComplete.panelRaceComplete.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("RACE_1"));
@@ -223,6 +225,7 @@ public class ChallengeTests : GameTest
         Assert.Equal(4, Player.Instance.Rank);
         Assert.True(Ui.challengeFail.gameObject.activeSelf);
         Assert.Equal("4", Ui.challengeFail.textRaceRank.text);
+        Assert.Equal(1, GameInfo.Instance.Coin);               // the right lane's coin; those the AI racers took are theirs
         Click("GameLogic.OnTapToContinue");
         Assert.True(Ui.challengeComplete.panelRaceFailOnComplete.activeSelf);
         Assert.True(Ui.challengeComplete.raceSkipTrack.activeSelf);

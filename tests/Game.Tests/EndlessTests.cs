@@ -87,11 +87,15 @@ public class EndlessTests : GameTest
     public void RevivesGoOnWithTheSameRunAndScore()
     {
         DieOnLevel2();
+        Assert.True(UI.Instance.end.btnRevive.gameObject.activeInHierarchy);
         Click("GameStateEnd.OnRevive");
         Assert.True(Player.Instance.IsLive && GameController.Instance.IsPlaying());
         Assert.False(UI.Instance.end.gameObject.activeSelf);
         Assert.Equal(6, (int)GameInfo.Instance.Score);
         Assert.Equal(1, PlayerPrefs.GetInt("USEREVIVE", 0));
+        Wait(10);                                              // the next death offers no second revive
+        Assert.True(UI.Instance.end.gameObject.activeSelf);
+        Assert.False(UI.Instance.end.btnRevive.gameObject.activeInHierarchy);
         NoErrors();
     }
 

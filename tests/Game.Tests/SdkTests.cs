@@ -37,6 +37,9 @@ public class SdkTests : GameTest
         UI.Instance.noticePopup.text.text = "";
         Click("UIReady.OnNoAds");
         Assert.Equal("PurchasingUnavailable", Notice);
+        foreach (var answer in new[] { "IAPPurchase.OnPurchaseComplete com.evtator.colorroad.remove_ads", "UIReady.OnSuccessBuyCoin com.evtator.colorroad.coin1",
+            "IAPPurchase.OnPurchaseFailure com.evtator.colorroad.coin2 DuplicateTransaction", "GameStateEnd.OnBuyReviveLifeSuccess", "GameInfo.set_Coin 100" })
+            Assert.Throws<ArgumentException>(() => Program.Run(("click " + answer).Split(' ')));   // the store's answers are no buttons
         Assert.Equal(0, Info.Coin);
         Assert.Equal(0, Info.ReviveLife);
         Assert.False(DalmevanSauce.IsPremium());
@@ -135,6 +138,7 @@ public class SdkTests : GameTest
         Assert.True(score > 0);
         Assert.Contains(("SCORE", (long)score), Social.ReportedScores);
         Assert.Contains((GameAnalyticsSDK.GAProgressionStatus.Complete, "ENDLESS_" + Player.Instance.Track), GameAnalyticsSDK.GameAnalytics.ProgressionEvents);
+        Assert.Contains(Facebook.Unity.FB.LoggedEvents, e => e.logEvent == $"ROAD_{Player.Instance.Track:D4}");
         Click("GameStateEnd.OnGoMain");
         Wait(3);
         Click("UIReady.OnRanking");

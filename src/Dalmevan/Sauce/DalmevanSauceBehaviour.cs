@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using Dalmevan.Sauce.Internal.Ads;
 using Dalmevan.Sauce.Internal.IAP;
+using Facebook.Unity;
 using UnityEngine;
 
 /// <summary>
@@ -37,6 +38,7 @@ public class DalmevanSauceBehaviour : MonoBehaviour
         if (_instance != this)
             return;
 
+        FB.Init();
         DalmevanAds.Initialize(_settings);
         DalmevanIAP.Init(_settings.Products);
     }
