@@ -331,7 +331,6 @@ namespace StandIn
             internal int frame;
             internal bool done;
             internal readonly Coroutine handle = new Coroutine();
-            internal bool Has(IEnumerator e) => stack.Contains(e);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e, string name)
@@ -400,7 +399,6 @@ namespace StandIn
         }
 
         internal static void Invoke(MonoBehaviour owner, string method, float time) => invokes.Add((owner, method, UnityEngine.Time.time + time));
-        internal static void CancelInvoke(MonoBehaviour owner) => invokes.RemoveAll(i => i.owner == owner);
 
         static void RunInvokes()
         {
