@@ -48,17 +48,12 @@ namespace DG.Tweening
         public static Tweener DOScaleX(this Transform target, float endValue, float duration) => Tw.ScaleAxis(target, 0, endValue, duration);
         public static Tweener DOScaleY(this Transform target, float endValue, float duration) => Tw.ScaleAxis(target, 1, endValue, duration);
 
-        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
+        // Only RotateMode.LocalAxisAdd, the mode the game uses: turns by endValue about the local axes.
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode) =>
             new Tweener(target, duration, tw =>
             {
-                Quaternion s = target.localRotation; Vector3 se = target.localEulerAngles;
-                switch (mode)
-                {
-                    case RotateMode.LocalAxisAdd: return f => target.localRotation = s * Quaternion.Euler(endValue * f);
-                    case RotateMode.WorldAxisAdd: return f => target.localRotation = Quaternion.Euler(endValue * f) * s;
-                    case RotateMode.FastBeyond360: return f => target.localEulerAngles = Vector3.LerpUnclamped(se, endValue, f);
-                    default: { Quaternion e = Quaternion.Euler(endValue); return f => target.localRotation = Quaternion.Slerp(s, e, f); }
-                }
+                Quaternion s = target.localRotation;
+                return f => target.localRotation = s * Quaternion.Euler(endValue * f);
             });
 
         public static Tweener DOBlendableLocalMoveBy(this Transform target, Vector3 byValue, float duration, bool snapping = false) =>

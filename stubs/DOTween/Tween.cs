@@ -9,29 +9,27 @@ namespace DG.Tweening
 
     // Eases are accepted; every tween interpolates linearly.
     public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, OutBack }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, LocalAxisAdd }
 
     public abstract class Tween
     {
         internal const double Eps = 1e-6;
         public TweenCallback onComplete;
         internal object target;
-        internal float delay;
         internal int loops = 1;
-        internal bool relative, independentUpdate, nested, playing = true, alive = true;
+        internal bool relative, nested, playing = true, alive = true;
         internal double elapsed;
         int loopsDone;
 
         internal abstract double Duration { get; }
         internal abstract void Render(double pos);   // pos: time inside the current loop, forward only
         internal virtual void Rewind() { }            // back to loop start without applying values
-        internal double Span => delay + Duration * Math.Max(loops, 1);
+        internal double Span => Duration * Math.Max(loops, 1);
         internal void ResetRun() { loopsDone = 0; Rewind(); }
 
-        // Moves forward to total time t (delay included); true when the last loop has finished.
+        // Moves forward to total time t; true when the last loop has finished.
         internal bool Goto(double t)
         {
-            t -= delay;
             if (t < 0) return false;
             double d = Duration;
             int n = loops < 0 && !nested ? int.MaxValue : Math.Max(loops, 1);
@@ -79,7 +77,7 @@ namespace DG.Tweening
     {
         sealed class Item { public double at; public Tween tween; public TweenCallback callback; public bool done; }
         readonly List<Item> items = new List<Item>();
-        double duration, lastStart;
+        double duration;
 
         internal Sequence() { TweenRunner.Add(this); }
 
@@ -87,14 +85,13 @@ namespace DG.Tweening
 
         internal void Add(double at, Tween t, TweenCallback cb)
         {
-            if (t != null) { TweenRunner.Remove(t); t.nested = true; lastStart = at; }
+            if (t != null) { TweenRunner.Remove(t); t.nested = true; }
             int i = items.FindLastIndex(x => x.at <= at) + 1;
             items.Insert(i, new Item { at = at, tween = t, callback = cb });
             duration = Math.Max(duration, at + (t != null ? t.Span : 0));
         }
 
         internal void AppendTween(Tween t) => Add(duration, t, null);
-        internal void JoinTween(Tween t) => Add(lastStart, t, null);
         internal void AddInterval(float interval) => duration += Math.Max(0f, interval);
 
         internal override void Render(double pos)
@@ -131,12 +128,12 @@ namespace DG.Tweening
         }
 
         // Called by the engine once a frame. Tweens created during this step first run on the next one.
-        internal static void Step(float deltaTime, float unscaledDeltaTime)
+        internal static void Step(float deltaTime)
         {
             foreach (var t in active.ToArray())
             {
                 if (!t.alive || !t.playing || t.nested) continue;
-                t.elapsed += t.independentUpdate ? unscaledDeltaTime : deltaTime;
+                t.elapsed += deltaTime;
                 bool done;
                 try { done = t.Goto(t.elapsed); }
                 catch (Exception e) { UnityEngine.Debug.LogException(e); t.alive = false; continue; }
@@ -201,16 +198,11 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static Sequence Append(this Sequence s, Tween t) { if (t != null) s.AppendTween(t); return s; }
-        public static Sequence Join(this Sequence s, Tween t) { if (t != null) s.JoinTween(t); return s; }
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t) { if (t != null) s.Add(atPosition, t, null); return s; }
         public static Sequence AppendInterval(this Sequence s, float interval) { s.AddInterval(interval); return s; }
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback) { s.Add(s.Duration, null, callback); return s; }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
         public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
         public static T SetRelative<T>(this T t) where T : Tween { t.relative = true; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = Math.Max(0f, delay); return t; }
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.independentUpdate = isIndependentUpdate; return t; }
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
     }
 
     public static class TweenExtensions
@@ -220,8 +212,5 @@ namespace DG.Tweening
             if (t == null || !t.alive) return;
             if (complete) TweenRunner.Complete(t); else t.alive = false;
         }
-        public static T Pause<T>(this T t) where T : Tween { if (t != null) t.playing = false; return t; }
-        public static T Play<T>(this T t) where T : Tween { if (t != null) t.playing = true; return t; }
-        public static bool IsActive(this Tween t) => t != null && t.alive;
     }
 }

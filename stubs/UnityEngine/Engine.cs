@@ -231,7 +231,7 @@ namespace StandIn
             ForEachLive("Update");
             ResumeRoutines(false);
             RunInvokes();
-            try { DG.Tweening.TweenRunner.Step(dt, FrameTime); }
+            try { DG.Tweening.TweenRunner.Step(dt); }
             catch (Exception e) { Error("tweens: " + e); }
             ForEachLive("LateUpdate");
 

@@ -144,15 +144,6 @@ namespace UnityEngine
             float m = (float)Math.Sqrt(x * x + y * y + z * z + w * w);
             return m < 1e-8f ? identity : new Quaternion(x / m, y / m, z / m, w / m);
         }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => Lerp(a, b, t);
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float dot = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-            float s = dot < 0 ? -1 : 1;
-            return new Quaternion(a.x + (s * b.x - a.x) * t, a.y + (s * b.y - a.y) * t, a.z + (s * b.z - a.z) * t, a.w + (s * b.w - a.w) * t).Normalized();
-        }
     }
 
     [Serializable]
@@ -195,7 +186,6 @@ namespace UnityEngine
         public const float Rad2Deg = 180f / PI;
         public static float Abs(float f) => Math.Abs(f);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static float Sin(float f) => (float)Math.Sin(f);
     }
