@@ -1,6 +1,5 @@
 // Stands in for Unity UI (uGUI) widgets: Graphic, Image, Text, Selectable, Button, Toggle, ScrollRect. They hold their values and draw nothing.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.UI
 {
@@ -39,37 +38,15 @@ namespace UnityEngine.UI
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
     }
 
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent
-        {
-            readonly List<Action> listeners = new List<Action>();
-            public void AddListener(Action call) => listeners.Add(call);
-            public void RemoveListener(Action call) => listeners.Remove(call);
-            public void RemoveAllListeners() => listeners.Clear();
-            public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
-        }
-        ButtonClickedEvent m_OnClick; // runtime listeners are not copied by Instantiate, as in Unity
-        public ButtonClickedEvent onClick { get => m_OnClick ??= new ButtonClickedEvent(); set => m_OnClick = value; }
-    }
+    public class Button : Selectable { }
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent
-        {
-            readonly List<Action<bool>> listeners = new List<Action<bool>>();
-            public void AddListener(Action<bool> call) => listeners.Add(call);
-            public void RemoveListener(Action<bool> call) => listeners.Remove(call);
-            public void RemoveAllListeners() => listeners.Clear();
-            public void Invoke(bool value) { foreach (var l in listeners.ToArray()) l(value); }
-        }
         public bool m_IsOn;
-        ToggleEvent m_OnValueChanged;
-        public ToggleEvent onValueChanged { get => m_OnValueChanged ??= new ToggleEvent(); set => m_OnValueChanged = value; }
         public bool isOn
         {
             get => m_IsOn;
-            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+            set { m_IsOn = value; }
         }
     }
 
