@@ -32,7 +32,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => button == 0 && held && !wasHeld;
         public static bool GetMouseButtonUp(int button) => button == 0 && !held && wasHeld;
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
 
         // Set by the host (or a test) before the next frame.
         internal static Vector3 nextPosition;
@@ -56,7 +55,7 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 
@@ -65,8 +64,6 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
         public static string version => "1.0";
-        public static bool isEditor => false;
-        public static void Quit() => Engine.QuitRequested = true;
     }
 
     public static class SystemInfo
@@ -83,13 +80,12 @@ namespace UnityEngine
         static readonly bool verbose = Environment.GetEnvironmentVariable("UNITY_LOG") != null;
         public static void Log(object message) { if (verbose) Console.Error.WriteLine(message); }
         public static void LogWarning(object message) { if (verbose) Console.Error.WriteLine("warning: " + message); }
-        public static void LogError(object message) => Engine.Error(message?.ToString());
         public static void LogException(Exception e) => Engine.Error(e.ToString());
     }
 
     public static class PlayerPrefs
     {
-        class Store { public Dictionary<string, int> i { get; set; } = new(); public Dictionary<string, float> f { get; set; } = new(); public Dictionary<string, string> s { get; set; } = new(); }
+        class Store { public Dictionary<string, int> i { get; set; } = new(); public Dictionary<string, string> s { get; set; } = new(); }
         static Store store = Load();
         static bool dirty;
         static string FilePath => Environment.GetEnvironmentVariable("PLAYERPREFS_FILE");
@@ -103,16 +99,11 @@ namespace UnityEngine
 
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => store.i.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => store.f.TryGetValue(key, out var v) ? v : defaultValue;
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => store.s.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { Remove(key); store.i[key] = value; dirty = true; }
-        public static void SetFloat(string key, float value) { Remove(key); store.f[key] = value; dirty = true; }
         public static void SetString(string key, string value) { Remove(key); store.s[key] = value; dirty = true; }
-        public static bool HasKey(string key) => store.i.ContainsKey(key) || store.f.ContainsKey(key) || store.s.ContainsKey(key);
         public static void DeleteKey(string key) { Remove(key); dirty = true; }
-        public static void DeleteAll() { store = new Store(); dirty = true; }
-        static void Remove(string key) { store.i.Remove(key); store.f.Remove(key); store.s.Remove(key); }
+        static void Remove(string key) { store.i.Remove(key); store.s.Remove(key); }
 
         public static void Save()
         {
@@ -129,7 +120,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { public readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction { internal Engine.Routine routine; }
     public class AsyncOperation : YieldInstruction { public virtual bool isDone => true; }
 }
