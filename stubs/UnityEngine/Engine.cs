@@ -78,8 +78,6 @@ namespace StandIn
             return obj;
         }
 
-        public static IEnumerable<GameObject> LiveObjects => objects.Where(o => !o.destroyed).ToList();
-
         public static IEnumerable<Component> FindAll(Type type, bool includeInactive) =>
             objects.Where(o => !o.destroyed && (includeInactive || o.activeInHierarchy))
                 .SelectMany(o => o.components.Where(c => !c.destroyed && type.IsInstanceOfType(c))).ToList();
@@ -453,8 +451,6 @@ namespace StandIn
         static Vector3 LocalSize(Collider c) => c switch
         {
             BoxCollider bc => bc.size,
-            CapsuleCollider cc => new Vector3(cc.radius * 2, cc.height, cc.radius * 2),
-            MeshCollider mc => mc.boundsSize,
             SphereCollider sc => Vector3.one * sc.radius * 2,
             _ => Vector3.one,
         };

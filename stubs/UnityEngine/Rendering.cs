@@ -8,7 +8,6 @@ namespace UnityEngine
     public partial class Shader : Object
     {
         public bool isSupported => true;
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public partial class Material : Object
@@ -20,7 +19,6 @@ namespace UnityEngine
         public Material() { }
         readonly System.Collections.Generic.Dictionary<string, float> floats = new();
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
         public void CopyPropertiesFromMaterial(Material mat)
         {
             if (mat == null) throw new ArgumentNullException(nameof(mat));
@@ -29,11 +27,9 @@ namespace UnityEngine
         }
     }
 
-    public partial class Texture : Object { public int width, height; }
-    public partial class Texture2D : Texture { }
+    public partial class Texture : Object { }
     public partial class RenderTexture : Texture { }
     public partial class Sprite : Object { }
-    public partial class Mesh : Object { }
 
     public static class Graphics
     {
@@ -89,7 +85,7 @@ namespace UnityEngine
     }
     public partial class MeshRenderer : Renderer { }
     public partial class SkinnedMeshRenderer : Renderer { }
-    public partial class SpriteRenderer : Renderer { public Color color = Color.white; public Sprite sprite; }
+    public partial class SpriteRenderer : Renderer { public Color color = Color.white; }
     public partial class ParticleSystemRenderer : Renderer { public float lengthScale; }
 
     public partial class ParticleSystem : Component
@@ -98,7 +94,6 @@ namespace UnityEngine
         public float startSpeed, emissionRate;
         public bool isPlaying;
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 
     public partial class Animator : Behaviour
@@ -121,12 +116,9 @@ namespace UnityEngine
     public partial class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger = true;
         public Vector3 center;
     }
     public partial class SphereCollider : Collider { public float radius = 0.5f; }
     public partial class BoxCollider : Collider { public Vector3 size = Vector3.one; }
-    public partial class CapsuleCollider : Collider { public float radius = 0.5f, height = 2f; }
-    public partial class MeshCollider : Collider { public Vector3 boundsSize = Vector3.one; }
-    public partial class Rigidbody : Component { public bool isKinematic = true, useGravity; }
+    public partial class Rigidbody : Component { }
 }
