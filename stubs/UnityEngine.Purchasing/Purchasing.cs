@@ -7,8 +7,8 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable, Subscription }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseProcessingResult { Complete }
 
     public class ProductDefinition
     {
@@ -20,8 +20,6 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public string localizedPriceString { get; internal set; } = ""; // no store, so no price to show
-        public decimal localizedPrice { get; internal set; }
-        public string isoCurrencyCode { get; internal set; } = "";
     }
 
     public class Product
@@ -43,9 +41,7 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
     public interface IStoreExtension { }
     public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
@@ -82,8 +78,6 @@ namespace UnityEngine.Purchasing
     {
         /// <summary>Set only by a test: purchases then go through and restores succeed. False by default and after every reset.</summary>
         public static bool TestPays;
-        /// <summary>Ids of the NonConsumable products bought (while TestPays was set); the store remembers them as an account would.</summary>
-        public static IReadOnlyCollection<string> OwnedProducts => owned;
         internal static readonly HashSet<string> owned = new HashSet<string>();
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
@@ -98,7 +92,6 @@ namespace UnityEngine.Purchasing
         class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {
             readonly IStoreListener listener;
-            readonly HashSet<Product> pending = new HashSet<Product>();
             public Store(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
             public ProductCollection products { get; }
 
@@ -109,7 +102,6 @@ namespace UnityEngine.Purchasing
             {
                 if (product == null || !product.availableToPurchase) { listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable); return; }
                 if (!TestPays) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable); return; }
-                if (pending.Contains(product)) { listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending); return; }
                 product.hasReceipt = true;
                 if (product.definition.type == ProductType.NonConsumable) owned.Add(product.definition.id);
                 Process(product);
@@ -117,10 +109,8 @@ namespace UnityEngine.Purchasing
 
             void Process(Product product)
             {
-                if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) pending.Add(product);
+                listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
-
-            public void ConfirmPendingPurchase(Product product) => pending.Remove(product);
 
             public T GetExtension<T>() where T : IStoreExtension => this is T t ? t : default;
 
