@@ -13,8 +13,6 @@ namespace UnityEngine
         internal AndroidJavaObject(string className) { this.className = className; }
         public void Dispose() { }
 
-        public void Call(string methodName, params object[] args) { }
-
         public void CallStatic(string methodName, params object[] args)
         {
             switch (className + "." + methodName)

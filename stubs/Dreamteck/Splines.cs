@@ -67,8 +67,6 @@ namespace Dreamteck.Splines
         public float CalculateLength(double from = 0, double to = 1) =>
             (float)(Length(WorldPoints()) * Math.Abs(Clamp01(to) - Clamp01(from)));
 
-        public Vector3 EvaluatePosition(double percent) => Evaluate(percent).position;
-
         // Percent is the fraction of the polyline's world length.
         public SplineResult Evaluate(double percent)
         {

@@ -1,6 +1,5 @@
-// Stands in for the MoPub ads SDK (MoPubAndroid, MoPubBase, MoPubManager): calls are kept; no ad network, so no ad ever loads and no event is raised.
+// Stands in for the MoPub ads SDK (MoPubAndroid, MoPubBase, MoPubManager): calls are logged; no ad network, so no ad ever loads and no event is raised.
 using System;
-using System.Collections.Generic;
 
 public class MoPubBase
 {
@@ -9,9 +8,7 @@ public class MoPubBase
 
 public class MoPubAndroid : MoPubBase
 {
-    /// <summary>Every call made, e.g. "ShowBanner unit True", in order.</summary>
-    public static readonly List<string> Calls = new List<string>();
-    static void Keep(string call) { Calls.Add(call); StandIn.Engine.Log("MoPub " + call); }
+    static void Keep(string call) { StandIn.Engine.Log("MoPub " + call); }
 
     public static void LoadBannerPluginsForAdUnits(string[] adUnitIds) => Keep("LoadBannerPluginsForAdUnits " + string.Join(",", adUnitIds));
     public static void LoadInterstitialPluginsForAdUnits(string[] adUnitIds) => Keep("LoadInterstitialPluginsForAdUnits " + string.Join(",", adUnitIds));
@@ -22,7 +19,7 @@ public class MoPubAndroid : MoPubBase
     public static void RequestInterstitialAd(string adUnitId, string keywords = "", string userDataKeywords = "") => Keep("RequestInterstitialAd " + adUnitId);
     public static void ShowInterstitialAd(string adUnitId) => Keep("ShowInterstitialAd " + adUnitId);
 
-    internal static void Reset() => Calls.Clear();
+    internal static void Reset() { }
 }
 
 public class MoPubManager

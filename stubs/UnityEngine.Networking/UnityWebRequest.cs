@@ -26,7 +26,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         public byte[] data { get; internal set; }
-        public string text => data == null ? null : Encoding.UTF8.GetString(data);
     }
     public class DownloadHandlerBuffer : DownloadHandler { }
 
