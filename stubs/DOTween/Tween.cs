@@ -8,7 +8,7 @@ namespace DG.Tweening
     public delegate void TweenCallback();
 
     // Eases are accepted; every tween interpolates linearly.
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, OutBack }
+    public enum Ease { Unset, Linear, InOutQuad }
     public enum RotateMode { Fast, LocalAxisAdd }
 
     public abstract class Tween

@@ -5,9 +5,9 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum InitializationFailureReason { }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, DuplicateTransaction }
     public enum PurchaseProcessingResult { Complete }
 
     public class ProductDefinition

@@ -57,7 +57,7 @@ namespace UnityEngine
 
     public static class SleepTimeout { public const int NeverSleep = -1; }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { OSXEditor = 0, LinuxPlayer = 13 }
 
     public static class Application
     {
