@@ -11,7 +11,7 @@ namespace TMPro
         public TMP_FontAsset m_fontAsset;
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         // TMP falls back to its default font asset when none is set.
-        public TMP_FontAsset font { get => m_fontAsset ??= new TMP_FontAsset { name = "LiberationSans SDF" }; set => m_fontAsset = value; }
+        public TMP_FontAsset font { get => m_fontAsset ??= new TMP_FontAsset { name = "LiberationSans SDF" }; }
     }
 
     public class TextMeshProUGUI : TMP_Text { }

@@ -19,7 +19,7 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public string localizedPriceString { get; internal set; } = ""; // no store, so no price to show
+        public string localizedPriceString { get; } = ""; // no store, so no price to show
     }
 
     public class Product

@@ -76,7 +76,7 @@ namespace UnityEngine
             }
             set { m_Material = value; ownsMaterial = true; }
         }
-        public Material sharedMaterial { get => m_Material; set => m_Material = value; }
+        public Material sharedMaterial { get => m_Material; }
         public Material[] materials
         {
             get => m_Materials ??= new[] { material, new Material() };
