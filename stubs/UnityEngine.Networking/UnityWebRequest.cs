@@ -23,16 +23,12 @@ namespace UnityEngine.Networking
     public class UploadHandler { public byte[] data { get; protected set; } public string contentType; }
     public class UploadHandlerRaw : UploadHandler { public UploadHandlerRaw(byte[] data) { this.data = data; } }
 
-    public class DownloadHandler
-    {
-        public byte[] data { get; internal set; }
-    }
+    public class DownloadHandler { }
     public class DownloadHandlerBuffer : DownloadHandler { }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal Task task;
-        public UnityWebRequest webRequest { get; internal set; }
         public override bool isDone => task.IsCompleted;
     }
 
@@ -59,7 +55,7 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) => headers.Add((name, value));
 
-        public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { webRequest = this, task = Task.Run(Send) };
+        public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { task = Task.Run(Send) };
 
         async Task Send()
         {
@@ -78,8 +74,6 @@ namespace UnityEngine.Networking
                     else if (!msg.Headers.TryAddWithoutValidation(name, value)) msg.Content?.Headers.TryAddWithoutValidation(name, value);
                 }
                 using var resp = await client.SendAsync(msg);
-                var body = await resp.Content.ReadAsByteArrayAsync();
-                if (downloadHandler != null) downloadHandler.data = body;
                 error = resp.IsSuccessStatusCode ? null : $"HTTP/{resp.Version} {(int)resp.StatusCode} {resp.ReasonPhrase}";
                 responseCode = (long)resp.StatusCode;
             }

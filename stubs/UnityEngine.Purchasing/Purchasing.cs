@@ -28,7 +28,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; } = new ProductMetadata();
         public bool availableToPurchase { get; }
-        public bool hasReceipt { get; internal set; }
     }
 
     public class ProductCollection
@@ -82,7 +81,7 @@ namespace UnityEngine.Purchasing
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var products = builder.products.Select(d => new Product(d, true) { hasReceipt = owned.Contains(d.id) }).ToArray();
+            var products = builder.products.Select(d => new Product(d, true)).ToArray();
             var store = new Store(listener, new ProductCollection(products));
             listener.OnInitialized(store, store);
         }
@@ -102,7 +101,6 @@ namespace UnityEngine.Purchasing
             {
                 if (product == null || !product.availableToPurchase) { listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable); return; }
                 if (!TestPays) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable); return; }
-                product.hasReceipt = true;
                 if (product.definition.type == ProductType.NonConsumable) owned.Add(product.definition.id);
                 Process(product);
             }

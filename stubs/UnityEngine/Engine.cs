@@ -199,7 +199,6 @@ namespace StandIn
         public static void Frame()
         {
             UnityEngine.Time.frameCount++;
-            UnityEngine.Time.unscaledDeltaTime = FrameTime;
             UnityEngine.Time.unscaledTime += FrameTime;
             float dt = FrameTime * UnityEngine.Time.timeScale;
             UnityEngine.Time.deltaTime = dt;

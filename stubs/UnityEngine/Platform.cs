@@ -10,14 +10,13 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
         static float scale = 1f;
         public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
-        internal static void Reset() { deltaTime = unscaledDeltaTime = time = unscaledTime = 0; frameCount = 0; scale = 1f; fixedDeltaTime = 0.02f; }
+        internal static void Reset() { deltaTime = time = unscaledTime = 0; frameCount = 0; scale = 1f; fixedDeltaTime = 0.02f; }
     }
 
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
