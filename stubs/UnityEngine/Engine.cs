@@ -78,8 +78,6 @@ namespace StandIn
             return obj;
         }
 
-        public static IEnumerable<GameObject> LiveObjects => objects.Where(o => !o.destroyed).ToList();
-
         public static IEnumerable<Component> FindAll(Type type, bool includeInactive) =>
             objects.Where(o => !o.destroyed && (includeInactive || o.activeInHierarchy))
                 .SelectMany(o => o.components.Where(c => !c.destroyed && type.IsInstanceOfType(c))).ToList();
@@ -201,7 +199,6 @@ namespace StandIn
         public static void Frame()
         {
             UnityEngine.Time.frameCount++;
-            UnityEngine.Time.unscaledDeltaTime = FrameTime;
             UnityEngine.Time.unscaledTime += FrameTime;
             float dt = FrameTime * UnityEngine.Time.timeScale;
             UnityEngine.Time.deltaTime = dt;
@@ -231,7 +228,7 @@ namespace StandIn
             ForEachLive("Update");
             ResumeRoutines(false);
             RunInvokes();
-            try { DG.Tweening.TweenRunner.Step(dt, FrameTime); }
+            try { DG.Tweening.TweenRunner.Step(dt); }
             catch (Exception e) { Error("tweens: " + e); }
             ForEachLive("LateUpdate");
 
@@ -331,7 +328,6 @@ namespace StandIn
             internal int frame;
             internal bool done;
             internal readonly Coroutine handle = new Coroutine();
-            internal bool Has(IEnumerator e) => stack.Contains(e);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator e, string name)
@@ -400,7 +396,6 @@ namespace StandIn
         }
 
         internal static void Invoke(MonoBehaviour owner, string method, float time) => invokes.Add((owner, method, UnityEngine.Time.time + time));
-        internal static void CancelInvoke(MonoBehaviour owner) => invokes.RemoveAll(i => i.owner == owner);
 
         static void RunInvokes()
         {
@@ -455,8 +450,6 @@ namespace StandIn
         static Vector3 LocalSize(Collider c) => c switch
         {
             BoxCollider bc => bc.size,
-            CapsuleCollider cc => new Vector3(cc.radius * 2, cc.height, cc.radius * 2),
-            MeshCollider mc => mc.boundsSize,
             SphereCollider sc => Vector3.one * sc.radius * 2,
             _ => Vector3.one,
         };
