@@ -26,9 +26,11 @@ public static partial class Scenes
     {
         var lane = Piece("StageLane", Rows("G", "R", null));
         var jumps = Piece("StageJumps", Rows("G", "JR", null));
-        // Race: a row of red balls and one of coins, then dash pads down the centre with the side lanes left off.
-        var dashes = Piece("RaceDashes", new[] { (20f, L("R", "R", "R")), (50f, L("C", "C", "C")) }
-            .Concat(Enumerable.Range(0, 9).Select(i => (70f + i * 20f, L("d", "D", "d")))).ToArray());
+        // Race: dash pads down the centre with the side lanes left off, a row of red balls and one of coins before the
+        // first and the last pad. An AI starts its move to a row on passing the row before or on entering the piece, and
+        // the move ends within a second, so no row is nearer than 100 to either; the last pad's boost runs out before the goal.
+        var balls = Piece("RaceBalls", (20, L("R", "R", "R")), (50, L("C", "C", "C")), (140, L("d", "D", "d")));
+        var dashes = Piece("RaceDashes", (100, L("d", "D", "d")), (200, L("d", "D", "d")));
 
         var classic = Manager<ClassicManager>();
         classic.stageList = Enumerable.Range(1, 15).Select(id => classic.GetInfo(id).type == 4 ? jumps : lane).ToArray();
@@ -59,9 +61,9 @@ public static partial class Scenes
             return s;
         }).ToArray();
 
-        // Race: every stage the one piece; the AI racers steer onto its rows as their grades say.
+        // Race: every stage the same five pieces; the AI racers steer onto their rows as their grades say.
         var race = Manager<RaceManager>();
-        race.stageList = Enumerable.Range(1, 30).Select(id => Stage<StageInfo>(race, "RaceStage" + id, 65, dashes)).ToArray();
+        race.stageList = Enumerable.Range(1, 30).Select(id => Stage<StageInfo>(race, "RaceStage" + id, 65, balls, dashes, dashes, dashes, balls)).ToArray();
         race.aiPrefab = Asset(AIRacer());
 
         // The challenge map: a button per stage of the Classic, Speed, Word and Two-track tables, in that order, then the races.

@@ -128,7 +128,7 @@ public static partial class Scenes
         Add<Ball>(gimmickObj);
         Add<AreaGimmick>(gimmick, g => g.obj = gimmickObj);
         var dash = Obj("Dash");
-        Box<BoxCollider>(dash, 1, 1, 2);
+        Box<BoxCollider>(dash, 1, 1, 4);   // deep enough that a ball at 125 a second meets it in a physics step
         Add<Dash>(dash);
         var obstacleLR = Obj("ObstacleLR", tag: "ObstacleLR");
         Add<ObstacleLR>(obstacleLR, o => o.prefab = Asset(Killer("ObstacleModel")));

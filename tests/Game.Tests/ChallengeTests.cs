@@ -200,7 +200,7 @@ public class ChallengeTests : GameTest
         StartRace();
         Wait(1);                                               // the AI racers leave their start lanes (2 aside) for the row of balls
         Assert.All(RaceManager.Instance.aiList, a => Assert.InRange(a.ball.transform.localPosition.x, -1.2f, 1.2f));
-        Wait(6);
+        Wait(17);
         Assert.Equal(1, Player.Instance.Rank);
         Assert.True(Ui.challengeComplete.panelRaceComplete.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("RACE_1"));
@@ -221,11 +221,11 @@ public class ChallengeTests : GameTest
         ToReadyScreen();
         StartRace();
         SteerAside();
-        Wait(7);
+        Wait(19);
         Assert.Equal(4, Player.Instance.Rank);
         Assert.True(Ui.challengeFail.gameObject.activeSelf);
         Assert.Equal("4", Ui.challengeFail.textRaceRank.text);
-        Assert.Equal(1, GameInfo.Instance.Coin);               // the right lane's coin; those the AI racers took are theirs
+        Assert.Equal(2, GameInfo.Instance.Coin);               // a side-lane coin before the first and the last pad; those the AI racers took are theirs
         Click("GameLogic.OnTapToContinue");
         Assert.True(Ui.challengeComplete.panelRaceFailOnComplete.activeSelf);
         Assert.True(Ui.challengeComplete.raceSkipTrack.activeSelf);
@@ -235,9 +235,34 @@ public class ChallengeTests : GameTest
         Assert.True(Ui.challengeReady.gameObject.activeSelf);
         Assert.Equal(0, PlayerPrefs.GetInt("RACE_1"));
 
+        // Riding the centre against an AI that always takes the pads and one that never does: each AI is in a lane as it
+        // meets a row of pads (2.5 before the row), the first takes as many pads as the player and, starting ahead, wins.
+        var ais = RaceManager.Instance.aiList;
+        (ais[0].collectDashRate, ais[1].collectDashRate) = (1, 0);
         Click("GameLogic.OnStart");
-        SteerAside();
-        Wait(7);
+        var racers = ais.Prepend<Player>(Player.Instance).ToList();
+        var rows = Engine.FindAll(typeof(Dash), false).Select(d => d.transform.position.z - 2.5f).ToList();
+        int length = RaceManager.Instance.GetStageListLength(), passed = 0;
+        var pads = new int[4];
+        var cool = new float[4];
+        while (Player.Instance.GetCurrentRaceProgress() < length)
+        {
+            var z = racers.Select(p => p.sphere.transform.position.z).ToArray();
+            Wait(1 / 60f);
+            for (int i = 0; i < 4; i++)
+            {
+                var p = racers[i];
+                if (p.DashCoolTime < cool[i] && p.GetCurrentRaceProgress() < length) pads[i]++;
+                cool[i] = p.DashCoolTime;
+                foreach (var row in rows.Where(r => z[i] < r && p.sphere.transform.position.z >= r))
+                    if (i == 0) passed++;
+                    else Assert.Contains(new[] { -1.2f, 0, 1.2f }, lane => System.Math.Abs(p.ball.transform.localPosition.x - lane) < 0.01f);
+            }
+        }
+        Assert.Equal(8, passed);
+        Assert.Equal(new[] { passed, passed, 0 }, pads.Take(3));
+        Assert.Equal(2, Player.Instance.Rank);
+        Wait(1);
         Click("GameLogic.OnTapToContinue");
         Click("RaceManager.OnSkipTrack");
         Assert.Equal(1, PlayerPrefs.GetInt("RACE_1"));
