@@ -91,10 +91,11 @@ public class AI : Player
 
 		// A null map ends the race for this AI: the spline is left on the old map and nothing else
 		// in the handler runs.
-		spline.computer = StageManager.Instance.GetNextMap(Level + 1);
+		SplineComputer next = StageManager.Instance.GetNextMap(Level + 1);
         
-        if (spline.computer == null) return;
+        if (next == null) return;
 
+        spline.computer = next;
         map = spline.computer.GetComponent<Map>();
         FillTargets();
 		

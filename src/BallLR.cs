@@ -150,8 +150,6 @@ public class BallLR : MonoBehaviour
         this.dir = src.dir;
         this.widthPosition = src.widthPosition;
         this.moveDuration = src.moveDuration;
-        // Assigns to the source's ball, not this one.
-        src.ball = this.gameObject;
 
         Start();
     }

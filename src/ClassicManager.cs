@@ -65,6 +65,7 @@ public class ClassicManager : MonoSingleton<ClassicManager>
 		
 		GameInfo.Instance.Score = 0;
         bComplete = false;
+        timer = 0;
         curStageId = id;
 		// Null for ids that are not in the table, so OnStart on the next lines would throw.
 		curInfo = GetInfo(id);
@@ -130,8 +131,8 @@ public class ClassicManager : MonoSingleton<ClassicManager>
 			return;
 
 		if (curInfo != null && curInfo.time > 0) {
-			// The timer is not reset here; OnRevive clears it. With time 30 and timer 12.7 the
-			// label shows 17.
+			// The timer is not reset here; StartMission and OnRevive clear it. With time 30 and
+			// timer 12.7 the label shows 17.
 			timer += Time.deltaTime;
 
 			UI.Instance.ingame.challengeSec.text = string.Format("{0}", (int)(curInfo.time - timer));

@@ -8,9 +8,11 @@ public class FadeOut : MonoBehaviour {
 	public int count;
 
 	private float time;
+	private float startAlpha;
 
 	// Use this for initialization
 	void Start () {
+		startAlpha = alpha;
 		SetAlpha (alpha);
 	}
 
@@ -21,13 +23,13 @@ public class FadeOut : MonoBehaviour {
 		}
 		time += Time.deltaTime;
 		// Alpha starts at 1 by default and drops by 1/duration per second, so it reaches about 0
-		// at duration.
+		// at duration; a repeat starts again from the start value.
 		if (time < duration)
 			alpha -= Time.deltaTime / duration;
 		else {
 			if (repeat)
 				time = 0;
-			alpha = 0;
+			alpha = repeat ? startAlpha : 0;
 
 		}
 		SetAlpha (alpha);

@@ -21,6 +21,9 @@ public class Gate : BallLR {
             seq.Kill();
             seq = null;
         }
+        gate.transform.DOKill();
+        cubeL.transform.DOKill();
+        cubeR.transform.DOKill();
 
         InitPosition();
         SetMove();
@@ -133,6 +136,9 @@ public class Gate : BallLR {
             seq.Kill();
             seq = null;
         }
+        gate.transform.DOKill();
+        cubeL.transform.DOKill();
+        cubeR.transform.DOKill();
 
         seq = DOTween.Sequence()
             .AppendCallback(() => {

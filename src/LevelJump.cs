@@ -10,11 +10,11 @@ public class LevelJump : MonoBehaviour {
 
         StageManager.Instance.Generate(1, 0.5f);
 
-        Player.Instance.spline.autoFollow = false;
-        Player.Instance.spline.computer = StageManager.Instance.GetNextMap();
+        player.spline.autoFollow = false;
+        player.spline.computer = StageManager.Instance.GetNextMap();
 
-        Player.Instance.StageJump();
-        Player.Instance.LevelUp();
+        player.StageJump();
+        player.LevelUp();
 
         // 진동
         if (player == Player.Instance)

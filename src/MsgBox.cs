@@ -120,8 +120,9 @@ public class MsgBox : MonoBehaviour
         { 
             if (onYes != null)
             {
-                onYes();
+                Action yes = onYes;
                 onYes = null;
+                yes();
             }
         });
     }

@@ -230,7 +230,8 @@ public class Player : MonoBehaviour
 
 	/// <summary>
 	/// In Material and SkinMeshAni skins the previous ballskin is destroyed and replaced. In Model
-	/// skins four coloured instances are created and the red one is used.
+	/// skins it and the old coloured instances are destroyed, four new ones are created and the red
+	/// one is used.
 	/// </summary>
 	public void InitSkin() {
 		if (SkinManager.Instance == null) return;
@@ -275,6 +276,13 @@ public class Player : MonoBehaviour
 			}
 			ballskin = Instantiate(SkinManager.Instance.curSkinInfo.playerBall, sphere.transform);
 		} else if (SkinType.Model == skinType) {
+			if(ballskin != null) {
+				Destroy(ballskin.gameObject);
+			}
+			foreach (GameObject old in new[] { sphere_red, sphere_green, sphere_yellow, sphere_purple }) {
+				if (old != null)
+					Destroy(old);
+			}
 			sphere_red = Instantiate(SkinManager.Instance.curSkinInfo.playerBall, sphere.transform);
 			sphere_green = Instantiate(SkinManager.Instance.curSkinInfo.playerBall_Green, sphere.transform);
 			sphere_yellow = Instantiate(SkinManager.Instance.curSkinInfo.playerBall_Yellow, sphere.transform);
@@ -346,6 +354,13 @@ public class Player : MonoBehaviour
 			}
 			ballskin = Instantiate(skin.playerBall, sphere.transform);
 		} else if (SkinType.Model == skinType) {
+			if(ballskin != null) {
+				Destroy(ballskin.gameObject);
+			}
+			foreach (GameObject old in new[] { sphere_red, sphere_green, sphere_yellow, sphere_purple }) {
+				if (old != null)
+					Destroy(old);
+			}
 			sphere_red = Instantiate(skin.playerBall, sphere.transform);
 			sphere_green = Instantiate(skin.playerBall_Green, sphere.transform);
 			sphere_yellow = Instantiate(skin.playerBall_Yellow, sphere.transform);
@@ -932,11 +947,11 @@ public class Player : MonoBehaviour
 	}
 
 	/// <summary>
-	/// step is duration / 0.1. A duration of 1 gives 10, which reaches 1 on the first tick.
+	/// step is 0.1 / duration. A duration of 1 gives 0.1, which reaches 1 on the tenth tick.
 	/// </summary>
 	IEnumerator SlowGrayScale(float duration){
 		float waitDuration = 0.1f;
-		float step = duration / waitDuration;
+		float step = waitDuration / duration;
 		var gs = Camera.main.GetComponent<GrayScale> ();
 		while (gs.ScaleAmount < 1) {
 			gs.ScaleAmount += step;

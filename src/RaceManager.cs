@@ -190,7 +190,8 @@ public class RaceManager : MonoSingleton<RaceManager>
         #endregion
 
         // The player goes first, then rivals in reverse, so the farthest-spawned rival sits second
-        // before the first sort.
+        // before the first sort. The last race's ranking is dropped first.
+        ranking.Clear();
         ranking.Add(Player.Instance);
         for ( int i = aiList.Count - 1; i >= 0; i-- ) {
             ranking.Add( aiList[i] );

@@ -55,6 +55,7 @@ public class SpeedManager : MonoSingleton<SpeedManager>
 		// Score is reset here because success is judged by Score reaching the table value.
 		GameInfo.Instance.Score = 0;
 		bComplete = false;
+		timer = 0;
 
 		curStageId = id;
 		curInfo = GetInfo(id);

@@ -184,8 +184,8 @@ public class StageManager: MonoSingleton<StageManager>
 	//------------------------------------------------------------------------------
 	public void InitMaps()
 	{
-		// Every pooled piece is released and hidden so a new run starts with nothing visible but
-		// the origin.
+		// Every pooled piece is released and hidden, and every copied piece (challenge and test
+		// pieces) destroyed, so a new run starts with nothing visible but the origin.
 		SplineComputer[][] test = new[] { endless_1_1, endless_1_2, endless_1_3, endless_1_4, endless_1_5, endless_2_1 , endless_2_2, endless_2_3, endless_2_4, endless_2_5};
 		for (int j = 0; j < test.Length; j++)
 		{
@@ -196,6 +196,17 @@ public class StageManager: MonoSingleton<StageManager>
 					test[j][i].GetComponent<Map>().ReleaseTemp();
 				}
 				test[j][i].gameObject.SetActive(false);
+			}
+		}
+		foreach (SplineComputer map in list)
+		{
+			if (map != null && map != origin && Array.TrueForAll(test, set => Array.IndexOf(set, map) < 0))
+			{
+				if (map.GetComponent<Map>())
+				{
+					map.GetComponent<Map>().ReleaseTemp();
+				}
+				Destroy(map.gameObject);
 			}
 		}
 

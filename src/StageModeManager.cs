@@ -80,6 +80,7 @@ public class StageModeManager : MonoSingleton<StageModeManager>{
 		int stageId = LastStageId;
 		
 		bComplete = false;
+		timer = 0;
 		curStageId = stageId;
 		curInfo = GetInfo(stageId);
 		GameLogic.gameMode = GameMode.STAGEMODE;

@@ -108,6 +108,7 @@ public class TwoTrackManager : MonoSingleton<TwoTrackManager>{
 		}
 		
 		bComplete = false;
+		timer = 0;
 		curStageId = id;
 		curInfo = GetInfo(id);
 		GameLogic.gameMode = GameMode.TWOTRACK;
@@ -203,7 +204,7 @@ public class TwoTrackManager : MonoSingleton<TwoTrackManager>{
 		// Makes the main screen open the challenge list next.
 		GameController.bShowChallenge = true;
 		Player.Instance.ShowChallengeCompleteFx ();
-		GameInfo.LogEventChallengeComplete("CLASSIC", curStageId);
+		GameInfo.LogEventChallengeComplete("TWOTRACK", curStageId);
 
 		if (GameInfo.Instance.UseChallengeMap)
 		{
@@ -229,14 +230,14 @@ public class TwoTrackManager : MonoSingleton<TwoTrackManager>{
 		GameController.bShowChallenge = true;
 		
 		if (!bComplete) {
-			GameInfo.LogEventChallengeFail("CLASSIC", curStageId);
+			GameInfo.LogEventChallengeFail("TWOTRACK", curStageId);
 		}
 	}
 	public void OnRevive(){
 		timer = 0;
 		MonoSingleton<UI>.Instance.challengeFail.textFail.text = "失败";
 				
-		GameInfo.LogEventChallengeRevive("CLASSIC", curStageId);
+		GameInfo.LogEventChallengeRevive("TWOTRACK", curStageId);
 		
 		UIChallenge.prevStageId = 0;
 	}

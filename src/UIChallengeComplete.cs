@@ -28,6 +28,10 @@ public class UIChallengeComplete : MonoBehaviour
             // Activated after the offscreen position is set, so the text is not drawn at its final
             // place for a frame.
             gameObject.SetActive(true);
+            text.gameObject.SetActive(true);
+            if (panelCompleteCommon != null)
+                panelCompleteCommon.SetActive(true);
+            panelRaceFailOnComplete.SetActive(false);
 
             Sequence seq = DOTween.Sequence();
             seq.Append(rectTransform.DOLocalMoveX(0f, 0.2f));

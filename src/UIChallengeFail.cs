@@ -53,6 +53,7 @@ public class UIChallengeFail : MonoBehaviour
         else
         {
             isAvailableRewardAds = true;
+            btnRevive.interactable = true;
             ShowReviveLife();
         }
 
@@ -158,6 +159,7 @@ public class UIChallengeFail : MonoBehaviour
         else
         {
             isAvailableRewardAds = true;
+            btnRevive.interactable = true;
             ShowReviveLife();
         }
 
@@ -214,6 +216,7 @@ public class UIChallengeFail : MonoBehaviour
                     textStar.text = $"{star}";
 
                     movingStar.DOFade(0f, 0.1f);
+                    Destroy(movingStar.gameObject, 0.1f);
                 });
             });
         }

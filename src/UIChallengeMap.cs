@@ -146,6 +146,7 @@ public class UIChallengeMap : MonoBehaviour
 							}).AppendInterval(0.4f).AppendInterval(1.3f).AppendCallback(delegate
 							{
 								this.lastClearStage.state = ChallengeState.CLEAR;
+								this.lastClearStage.Init();
 								this.nextStage.ShowCurrentStageFx();
 								MonoSingleton<SoundFx>.Instance.PlayChallengeWinning2();
 								if (this.raceButtons != null)
@@ -166,6 +167,11 @@ public class UIChallengeMap : MonoBehaviour
 								MonoSingleton<UI>.Instance.ready.CheckNewItem();
 							});
 						}
+						else
+						{
+							MonoSingleton<UI>.Instance.blockTouch.gameObject.SetActive(false);
+							MonoSingleton<UI>.Instance.ready.CheckNewItem();
+						}
 					}
 					// Cleared so that reopening the map does not replay the clear effect.
 					MonoSingleton<StageManager>.Instance.bChallengeClear = false;
@@ -180,7 +186,7 @@ public class UIChallengeMap : MonoBehaviour
 					UIChallengeMapButton prevStageButton = this.GetPrevStageButton();
 					// Reopens the start popup for the stage last selected; GetPrevStageButton may
 					// return null when challengeLastStage is past the buttons.
-					MonoSingleton<UI>.Instance.challengeMapStartPopup.ShowChallengeMap(prevStageButton.mode, prevStageButton.stageNumber, prevStageButton.stageNumber);
+					MonoSingleton<UI>.Instance.challengeMapStartPopup.ShowChallengeMap(prevStageButton.mode, prevStageButton.stageNumber, prevStageButton.buttonNumber);
 					UIChallenge.prevStageId = 0;
 				}
 			});

@@ -58,6 +58,7 @@ public class UIChallengeReady : MonoBehaviour
 		base.gameObject.SetActive(true);
 		this.panelWord.SetActive(true);
 		this.wordMission.text = mission;
+		this.wordDesc.text = desc;
 		if (this.top != null)
 		{
 			this.top.SetActive(false);

@@ -17,6 +17,8 @@ public class UIFade : MonoBehaviour {
     public void Show(){
         MyDebug.Log("dbg--UIFade--Show");
         gameObject.SetActive (true);
+        panel.DOKill();
+        loadingText.DOKill();
 
         Color c = panel.color;
         c.a = 1f;
@@ -29,12 +31,16 @@ public class UIFade : MonoBehaviour {
 
     public void Show(float duration){
         gameObject.SetActive(true);
+        panel.DOKill();
+        loadingText.DOKill();
         panel.DOFade(1f, duration);
 		loadingText.DOFade(1f, duration);
     }
 
     public void Out(float duration = 0.5f) {
         gameObject.SetActive(true);
+        panel.DOKill();
+        loadingText.DOKill();
         panel.DOFade(1f, duration);
         loadingText.DOFade(1f, duration);
     }

@@ -10,6 +10,7 @@ public class UINotice : MonoBehaviour
 	public Text text;
 	
 	Action callback;
+	Sequence sequence;
 
 
 	public void Show(Sprite img, string msg, float delay, Action cb)
@@ -30,7 +31,9 @@ public class UINotice : MonoBehaviour
 		
 		// Waits delay, slides in over 0.3 s, holds 1.5 s, slides out, then hides itself; callback
 		// only runs if the banner is tapped.
-		Sequence sequence = DOTween.Sequence();
+		if (sequence != null)
+			sequence.Kill();
+		sequence = DOTween.Sequence();
 		sequence.AppendInterval(delay);
 		sequence.Append(panel.DOLocalMoveY(0, 0.3f));
 		sequence.AppendInterval(1.5f);

@@ -194,6 +194,12 @@ public class UISkinNewButton : MonoBehaviour
     }
 
 
+    private void OnDestroy()
+    {
+        if (aniSeq != null)
+            aniSeq.Kill();
+    }
+
     private void PlayPlatformAnimation()
     {
         // Integer overload: a whole-second delay from 0 to 4, never 5. Each cycle lasts that delay

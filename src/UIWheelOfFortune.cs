@@ -20,6 +20,8 @@ public class UIWheelOfFortune : MonoBehaviour
 
     public GameObject particleStar;
 
+    private Sequence seqTapToStop;
+
     private void Start()
     {
         // The wheel spins as soon as the object first starts; StartSpin waits 1 s before the
@@ -70,8 +72,10 @@ public class UIWheelOfFortune : MonoBehaviour
         // 별 파티클
         particleStar.SetActive(true);
 
-        // SetLoops(-1) pulses the text forever.
-        DOTween.Sequence().Append(textTapToStop.transform.DOScale(1.1f, 0.2f)).Append(textTapToStop.transform.DOScale(1f, 0.2f)).SetLoops(-1);
+        // SetLoops(-1) pulses the text until the next spin replaces it.
+        if (seqTapToStop != null)
+            seqTapToStop.Kill();
+        seqTapToStop = DOTween.Sequence().Append(textTapToStop.transform.DOScale(1.1f, 0.2f)).Append(textTapToStop.transform.DOScale(1f, 0.2f)).SetLoops(-1);
     }
 
     IEnumerator BreakRotate()

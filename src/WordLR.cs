@@ -37,8 +37,6 @@ public class WordLR : BallLR {
 		character = src.character;
 		widthPosition = src.widthPosition;
 		moveDuration = src.moveDuration;
-		// Points the source at this object before Start runs again.
-		src.ball = gameObject;
 		
 		Start();
 	}

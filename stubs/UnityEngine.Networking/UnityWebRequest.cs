@@ -55,6 +55,9 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) => headers.Add((name, value));
 
+        // Each request's message and response are released when it ends; nothing more is held.
+        public void Dispose() { }
+
         public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { task = Task.Run(Send) };
 
         async Task Send()

@@ -86,6 +86,7 @@ namespace Dalmevan.Sauce.Internal.GDPR
                     {
                         onSuccess(request);
                     }
+                    request.Dispose();
                     yield break;
                 }
             }
@@ -94,6 +95,7 @@ namespace Dalmevan.Sauce.Internal.GDPR
             {
                 onError(request);
             }
+            request.Dispose();
         }
 
         private static Requests _instance;

@@ -159,7 +159,7 @@ namespace Dalmevan.Sauce.Internal.IAP
             string localizedPrice = _storeListener.GetLocalizedProductPrice(productId);
             if (string.IsNullOrEmpty(localizedPrice))
             {
-                return String.Format("￥{0}", GetProductPriceInUSD(productId));
+                return String.Format("${0}", GetProductPriceInUSD(productId));
             }
             return localizedPrice;
         }
