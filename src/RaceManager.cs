@@ -106,6 +106,8 @@ public class RaceManager : MonoSingleton<RaceManager>
         GameInfo.LogEventChallengeBegin("RACE", id);
 
         #region AI
+        // Rivals of a race started before and left for the map go first.
+        ClearAIList();
         List<int> colorPool = new List<int>();
         List<int> grades = new List<int>();
 

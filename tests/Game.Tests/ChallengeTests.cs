@@ -79,6 +79,7 @@ public class ChallengeTests : GameTest
         Assert.True(Ui.ready.gameObject.activeSelf);
         Assert.True(Ui.challengeMap.gameObject.activeSelf);
         Assert.Equal(ChallengeState.CLEAR, Ui.challengeMap.buttons[0].state);
+        Assert.True(Ui.challengeMap.buttons[0].imgCleared.activeSelf);
         Assert.Equal(ChallengeState.CURRENT, Ui.challengeMap.buttons[1].state);
         NoErrors();
     }
@@ -149,6 +150,9 @@ public class ChallengeTests : GameTest
         Assert.True(Ui.challengeFail.gameObject.activeSelf);
         Assert.True(Ui.challengeFail.textPlusSec.gameObject.activeSelf);
         Assert.Equal(0, PlayerPrefs.GetInt("SPEED_1"));
+        Click("GameLogic.OnGoMain");
+        Wait(3);
+        Assert.Equal("Speed 16", Ui.challengeMapStartPopup.title.text);   // the map reopens the popup of the stage's button
         NoErrors();
     }
 
@@ -184,10 +188,20 @@ public class ChallengeTests : GameTest
         NoErrors();
     }
 
-    static void StartRace()
+    static void StartRace(bool againFromTheMap = false)
     {
         Click("UIReady.OnRace");
         Wait(0.5f);
+        if (againFromTheMap)
+        {
+            // Back to the map from the race's ready screen, and the race again from there: it is built once.
+            int maps = Engine.FindAll(typeof(Map), false).Count();
+            Click("UIChallengeReady.OnChallenge");
+            Wait(0.5f);
+            Click("UIChallengeMap.OnRace");
+            Wait(0.5f);
+            Assert.Equal(maps, Engine.FindAll(typeof(Map), false).Count());
+        }
         Assert.Equal(GameMode.RACE, GameLogic.gameMode);
         Assert.Equal(3, RaceManager.Instance.aiList.Count);
         Click("GameLogic.OnStart");
@@ -197,7 +211,7 @@ public class ChallengeTests : GameTest
     public void RaceWonAtTheGoalLineCompletesAndGoesOnToTheNextTrack()
     {
         ToReadyScreen();
-        StartRace();
+        StartRace(againFromTheMap: true);
         Wait(1);                                               // the AI racers leave their start lanes (2 aside) for the row of balls
         Assert.All(RaceManager.Instance.aiList, a => Assert.InRange(a.ball.transform.localPosition.x, -1.2f, 1.2f));
         Wait(17);
