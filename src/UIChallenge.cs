@@ -72,6 +72,9 @@ public class UIChallenge : MonoBehaviour
 
     public void Show(GameMode mode)
     {
+        // The mode's page is made current first, so Show marks only its stages as shown.
+        int index = System.Array.FindIndex(challengeList, c => c.mode == mode);
+        if (index >= 0) curChallengeIndex = index;
         Show();
 
         // Pages are spread 640 apart, so page i sits at x = -640 * i; for example, index 2 gives

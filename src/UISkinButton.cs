@@ -24,7 +24,7 @@ public class UISkinButton : MonoBehaviour
 	public void Init()
 	{
 		// Id 0 skips the lookup and keeps the previous flags; info then stays null, and AsLocked
-		// reads info.
+		// draws such a cell as an ordinary locked one.
 		if (skinId > 0)
 		{
             dcUtil.Log("SkinButton::Init"+ skinId);
@@ -121,7 +121,7 @@ public class UISkinButton : MonoBehaviour
 		gaugeBg.gameObject.SetActive(true);
 
 		// Hidden skins replace the progress gauge with a "day N" label taken from the table value.
-		if (info.isHiddenSkin)
+		if (info != null && info.isHiddenSkin)
 		{
 			skin.sprite = MonoSingleton<SkinManager>.Instance.sprHidden;
 			gaugeBg.gameObject.SetActive(false);
