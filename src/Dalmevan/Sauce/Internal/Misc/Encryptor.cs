@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
 
-namespace Dalmevan.Sauce.Internal.IAP.Dalmevan.Sauce.Internal.Misc
+namespace Dalmevan.Sauce.Internal.Misc
 {
 	// /!\ USED TO ENCRYPT INFO IN THE PLAYER
 	// IS NOT 100% SAFE
@@ -25,12 +25,12 @@ namespace Dalmevan.Sauce.Internal.IAP.Dalmevan.Sauce.Internal.Misc
 
 		internal static string DecryptData(string toDecrypt)
 		{
-			var toEncryptArray = Convert.FromBase64String(toDecrypt);
+			var toDecryptArray = Convert.FromBase64String(toDecrypt);
 
 			using (var rm = CreateRijndaelManaged())
 			{
 				var cryptoTransform = rm.CreateDecryptor();
-				var resultArray = cryptoTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+				var resultArray = cryptoTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
 				return Encoding.UTF8.GetString(resultArray);
 			}
 		}
