@@ -110,7 +110,7 @@ public class StageModeManager : MonoSingleton<StageModeManager>{
 	public void OnEndReached(){
 		// Adds a handler on every call, so calling this twice makes EndReached run twice per
 		// spline end.
-		Player.Instance.spline.onEndReached += new SplineReachHandler(EndReached);
+		Player.Instance.spline.onEndReached += EndReached;
 	}
 	
 	public void EndReached()

@@ -128,7 +128,7 @@ public class TwoTrackManager : MonoSingleton<TwoTrackManager>{
 	}
 	
 	public void OnEndReached(){
-		Player.Instance.spline.onEndReached += new SplineReachHandler(EndReached);
+		Player.Instance.spline.onEndReached += EndReached;
 	}
 	
 	public void EndReached()

@@ -36,8 +36,8 @@ public class UIChallengeReady : MonoBehaviour
 			base.gameObject.SetActive(true);
 			this.panelRace.SetActive(true);
 			this.box.SetActive(false);
-			((TMP_Text)this.textRaceNewTitle).text = string.Format("RACE {0}!", track);
-			Debug.Log("dev--TMP字体是=" + ((TMP_Text)this.textRaceNewTitle).font.name);
+			this.textRaceNewTitle.text = string.Format("RACE {0}!", track);
+			Debug.Log("dev--TMP字体是=" + this.textRaceNewTitle.font.name);
 			Player.Instance.SetCameraAsNormal();
 			Player.Instance.StopBallAnimation();
 			this.InitRaceNewAIProgress(MonoSingleton<RaceManager>.Instance.aiList.Count);
@@ -110,18 +110,18 @@ public class UIChallengeReady : MonoBehaviour
 			// Progress fraction along the track, clamped to 0..1, places each marker on the line
 			// from raceCurrentPosFromNew to raceCurrentPosToNew. Only x is scaled, so markers keep
 			// the start point's y.
-			float num = MonoSingleton<RaceManager>.Instance.aiList[i].GetCurrentRaceProgress() / MonoSingleton<RaceManager>.Instance.GetStageListLength();
-			if (num < 0f)
+			float newProgress = MonoSingleton<RaceManager>.Instance.aiList[i].GetCurrentRaceProgress() / MonoSingleton<RaceManager>.Instance.GetStageListLength();
+			if (newProgress < 0f)
 			{
-				num = 0f;
+				newProgress = 0f;
 			}
-			if (num > 1f)
+			if (newProgress > 1f)
 			{
-				num = 1f;
+				newProgress = 1f;
 			}
-			Vector3 b = ((Graphic)this.raceCurrentPosToNew).rectTransform.localPosition - ((Graphic)this.raceCurrentPosFromNew).rectTransform.localPosition;
-			b.x *= num;
-			((Graphic)this.raceNewAIProgress[i]).rectTransform.localPosition = ((Graphic)this.raceCurrentPosFromNew).rectTransform.localPosition + b;
+			Vector3 deltaVec = this.raceCurrentPosToNew.rectTransform.localPosition - this.raceCurrentPosFromNew.rectTransform.localPosition;
+			deltaVec.x *= newProgress;
+			this.raceNewAIProgress[i].rectTransform.localPosition = this.raceCurrentPosFromNew.rectTransform.localPosition + deltaVec;
 			// Better rank sorts higher. Example: with 3 AIs, rank 1 gives 103 and rank 3 gives
 			// 101. Needs a Canvas on each marker and at least as many markers as AIs.
 			this.raceNewAIProgress[i].GetComponent<Canvas>().sortingOrder = 100 + (MonoSingleton<RaceManager>.Instance.aiList.Count + 1) - MonoSingleton<RaceManager>.Instance.aiList[i].Rank;

@@ -240,13 +240,13 @@ public class UIInGame : MonoBehaviour
 
 	public void ShowGreat()
 	{
-		var obj =  GameObject.Instantiate(fxGreat) as GameObject;
+		var obj =  GameObject.Instantiate(fxGreat);
 		Destroy(obj, 2);
 	}
 
     public void ShowAwesome()
     {
-        var obj = GameObject.Instantiate(fxAwesome) as GameObject;
+        var obj = GameObject.Instantiate(fxAwesome);
         Destroy(obj, 2);
     }
 
@@ -265,7 +265,7 @@ public class UIInGame : MonoBehaviour
 
         if (DalmevanSauce.GetPlayerCohort() == "HIGH_SCORE")
         {
-            var obj = GameObject.Instantiate(fxNewBestRainbowText) as GameObject;
+            var obj = GameObject.Instantiate(fxNewBestRainbowText);
 
             Transform sp = obj.transform.GetChild(0);
             if (sp != null)
@@ -284,7 +284,7 @@ public class UIInGame : MonoBehaviour
         }
         else
         {
-            var obj = GameObject.Instantiate(fxNewBest) as GameObject;
+            var obj = GameObject.Instantiate(fxNewBest);
 
             // The label is shifted down 100 units in local space under its first child;
             // GetChild(0) throws if the prefab has no children, so the null check never triggers.
@@ -315,7 +315,7 @@ public class UIInGame : MonoBehaviour
 
         if (DalmevanSauce.GetPlayerCohort() == "HIGH_SCORE")
         {
-            objRainbow = GameObject.Instantiate(fxNewBestRainbow) as GameObject;
+            objRainbow = GameObject.Instantiate(fxNewBestRainbow);
 
             Transform sp = objRainbow.transform.GetChild(0);
             if (sp != null)
@@ -337,7 +337,7 @@ public class UIInGame : MonoBehaviour
 		}
 		bShowAboveAverage = true;
 
-		var obj = GameObject.Instantiate(fxAboveAverage) as GameObject;
+		var obj = GameObject.Instantiate(fxAboveAverage);
 
 		Transform sp = obj.transform.GetChild(0);
 		if( sp != null )
@@ -357,7 +357,7 @@ public class UIInGame : MonoBehaviour
 		}
 		bShowAbovePrevious = true;
 
-		var obj = GameObject.Instantiate(fxAbovePrevious) as GameObject;
+		var obj = GameObject.Instantiate(fxAbovePrevious);
 
 		Transform sp = obj.transform.GetChild(0);
 		if( sp != null )
@@ -374,13 +374,13 @@ public class UIInGame : MonoBehaviour
 	/// </summary>
 	public void ShowMiss()
 	{
-		var obj = GameObject.Instantiate(fxMiss) as GameObject;
+		GameObject.Instantiate(fxMiss);
 	}
 
 
 	public void ShowTrack()
 	{
-		var fx = GameObject.Instantiate(fxGreat) as GameObject;
+		var fx = GameObject.Instantiate(fxGreat);
 
 		// The text is assigned before the null check, so a missing Text component throws here
 		// rather than being skipped.
@@ -400,7 +400,7 @@ public class UIInGame : MonoBehaviour
 
 	public void ShowLap(bool isFinal)
 	{
-		var obj = GameObject.Instantiate(fxLap) as GameObject;
+		var obj = GameObject.Instantiate(fxLap);
 		Text t = obj.transform.GetChild(0).GetComponent<Text>();
 		if( isFinal == false )
 		{
@@ -423,7 +423,7 @@ public class UIInGame : MonoBehaviour
 		int index = Random.Range(0, strs.Length);
 		string str = strs[index];
 
-		AniDownToUp fx = GameObject.Instantiate(fxGood) as AniDownToUp;
+		AniDownToUp fx = GameObject.Instantiate(fxGood);
 		if( fx )
 		{
 			fx.transform.GetChild(0).GetComponent<Text>().text = str;
@@ -438,7 +438,7 @@ public class UIInGame : MonoBehaviour
 		int index = Random.Range(0, strs.Length);
 		string str = strs[index];
 
-		FxGainStar fx = GameObject.Instantiate(Player.Instance.fxGainPoint) as FxGainStar;
+		FxGainStar fx = GameObject.Instantiate(Player.Instance.fxGainPoint);
 		if( fx )
 		{
 			Text t = fx.transform.GetChild(0).GetComponent<Text>();
@@ -454,7 +454,7 @@ public class UIInGame : MonoBehaviour
 	{
 		string str = "很好";
 
-		AniDownToUp fx = GameObject.Instantiate(fxGood) as AniDownToUp;
+		AniDownToUp fx = GameObject.Instantiate(fxGood);
 		if( fx )
 		{
 			fx.transform.GetChild(0).GetComponent<Text>().text = str;

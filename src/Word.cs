@@ -173,7 +173,7 @@ public class WordManager : MonoSingleton<WordManager>{
 	}
 	
 	public void OnEndReached(){
-		Player.Instance.spline.onEndReached += new SplineReachHandler(EndReached);
+		Player.Instance.spline.onEndReached += EndReached;
 	}
 	
 	public void EndReached()
