@@ -161,7 +161,7 @@ public class ClassicManager : MonoSingleton<ClassicManager>
         UI.Instance.challengeComplete.Show ();
 		UI.Instance.ingame.gameObject.SetActive (false);
 
-        GameInfo.Instance.IncreaseGameStat("CLEARCLASSIC");
+        GameInfo.Instance.IncreaseGameStat(GameInfo.STAT_CLEARCLASSIC);
 
 		// clear 연출 딜레이 후 리롤
 		DOTween.Sequence()

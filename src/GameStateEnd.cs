@@ -212,7 +212,7 @@ public class GameStateEnd : GameState
     /// </summary>
     void Revive()
     {
-        GameInfo.Instance.IncreaseGameStat("USEREVIVE", 1);
+        GameInfo.Instance.IncreaseGameStat(GameInfo.STAT_USEREVIVE, 1);
 
         if (GameLogic.gameMode == GameMode.ENDLESS)
         {

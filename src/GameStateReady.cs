@@ -52,7 +52,7 @@ public class GameStateReady : GameState
                 // PlayCount is increased here; GameStateEnd uses it for the wheel and first-game
                 // ads.
                 GameInfo.PlayCount++;
-                GameInfo.Instance.IncreaseGameStat("PLAYGAMES", 1);
+                GameInfo.Instance.IncreaseGameStat(GameInfo.STAT_PLAYGAMES, 1);
                 GameLogic.Instance.SetOnEndReached();
                 if (GameLogic.gameMode == GameMode.ENDLESS)
                     GameInfo.TryChallengeCounter++;
@@ -67,7 +67,7 @@ public class GameStateReady : GameState
             Player.Instance.PlaySkinAnimation();
             DalmevanSauce.OnGameStarted();
             GameInfo.PlayCount++;
-            GameInfo.Instance.IncreaseGameStat("PLAYGAMES", 1);
+            GameInfo.Instance.IncreaseGameStat(GameInfo.STAT_PLAYGAMES, 1);
             GameLogic.Instance.SetOnEndReached();
             if (GameLogic.gameMode == GameMode.ENDLESS)
                 GameInfo.TryChallengeCounter++;

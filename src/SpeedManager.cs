@@ -155,7 +155,7 @@ public class SpeedManager : MonoSingleton<SpeedManager>
         Camera.main.GetComponent<GrayScale>().ScaleAmount = 1f;
 		UI.Instance.challengeComplete.Show();
 		UI.Instance.ingame.gameObject.SetActive(false);
-        GameInfo.Instance.IncreaseGameStat("CLEARCLASSIC", 1);
+        GameInfo.Instance.IncreaseGameStat(GameInfo.STAT_CLEARCLASSIC, 1);
 		// The 1.5 s delay lets the complete effects play before the game ends and movement stops.
 		DOTween.Sequence().AppendInterval(1.5f).AppendCallback(()=> {
 			GameController.Instance.SetGameState(GameController.State.END);

@@ -200,7 +200,7 @@ public class StageModeManager : MonoSingleton<StageModeManager>{
 		StageModeScore = (int)MonoSingleton<GameInfo>.Instance.Score;
 		MonoSingleton<GameInfo>.Instance.UpdateBestScore();
 		
-		MonoSingleton<GameInfo>.Instance.IncreaseGameStat("CLEARCLASSIC", 1);
+		MonoSingleton<GameInfo>.Instance.IncreaseGameStat(GameInfo.STAT_CLEARCLASSIC, 1);
 		
 		// Waits 1.5 s, then GoToMain waits 1 s more, about 2.5 s on the complete screen.
 		DG.Tweening.DOTween.Sequence().AppendInterval(1.5f)

@@ -190,7 +190,7 @@ public class TwoTrackManager : MonoSingleton<TwoTrackManager>{
 		MonoSingleton<UI>.Instance.challengeComplete.Show ();
 		MonoSingleton<UI>.Instance.ingame.gameObject.SetActive (false);
 		
-		MonoSingleton<GameInfo>.Instance.IncreaseGameStat("CLEARCLASSIC", 1);
+		MonoSingleton<GameInfo>.Instance.IncreaseGameStat(GameInfo.STAT_CLEARCLASSIC, 1);
 		
 		DG.Tweening.DOTween.Sequence().AppendInterval(1.5f)
 		.AppendCallback(() => {

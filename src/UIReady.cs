@@ -590,7 +590,7 @@ public class UIReady : MonoBehaviour {
 			return;
 		}
 		
-		if( MonoSingleton<GameInfo>.Instance.GetAchieveGameStat( "PLAYGAMES" ) <= 15 ) {
+		if( MonoSingleton<GameInfo>.Instance.GetAchieveGameStat( GameInfo.STAT_PLAYGAMES ) <= 15 ) {
 			return;
 		}
 		
@@ -688,7 +688,7 @@ public class UIReady : MonoBehaviour {
             return false;
         }
         
-        int playdays = MonoSingleton<GameInfo>.Instance.GetAchieveGameStat("PLAYDAYS");
+        int playdays = MonoSingleton<GameInfo>.Instance.GetAchieveGameStat(GameInfo.STAT_PLAYDAYS);
 
         // Daily.
         int maxGained = PlayerPrefs.GetInt("GAINED_DAILYSKIN", 0);
@@ -734,17 +734,17 @@ public class UIReady : MonoBehaviour {
     {
         // Each button needs a certain number of games played before it shows: skin at 1, shop at
         // 2, challenge at 3.
-        if(MonoSingleton<GameInfo>.Instance.IsAchievedGameStat("PLAYGAMES", 1) == false && btnSkin != null)
+        if(MonoSingleton<GameInfo>.Instance.IsAchievedGameStat(GameInfo.STAT_PLAYGAMES, 1) == false && btnSkin != null)
         {
             btnSkin.gameObject.SetActive(false);
         }
 
-        if(MonoSingleton<GameInfo>.Instance.IsAchievedGameStat("PLAYGAMES", 2) == false && btnShop != null)
+        if(MonoSingleton<GameInfo>.Instance.IsAchievedGameStat(GameInfo.STAT_PLAYGAMES, 2) == false && btnShop != null)
         {
             btnShop.SetActive(false);
         }
 
-        if(MonoSingleton<GameInfo>.Instance.IsAchievedGameStat("PLAYGAMES", 3) == false && btnChallenge != null)
+        if(MonoSingleton<GameInfo>.Instance.IsAchievedGameStat(GameInfo.STAT_PLAYGAMES, 3) == false && btnChallenge != null)
         {
             btnChallenge.SetActive(false);
         }

@@ -230,7 +230,7 @@ public class WordManager : MonoSingleton<WordManager>{
 		bComplete = true;
 		Player.Instance.BecomeInvincible (false, 5);
 		
-		MonoSingleton<GameInfo>.Instance.IncreaseGameStat("CLEARCLASSIC", 1);
+		MonoSingleton<GameInfo>.Instance.IncreaseGameStat(GameInfo.STAT_CLEARCLASSIC, 1);
 		
 		DG.Tweening.DOTween.Sequence().AppendInterval(1.5f)
 		.AppendCallback(() => {
