@@ -74,9 +74,9 @@ public class AreaGimmick : BallLR
 
 
     /// <summary>
-    /// Despite the name, this sets the road width; call it before InitPosition.
+    /// Sets the road width; call it before InitPosition.
     /// </summary>
-    public void InitGateWidth(float size)
+    public void InitRoadWidth(float size)
     {
         this.roadWidth = size;
     }

@@ -34,16 +34,15 @@ public class CoinLR : BallLR
     }
 
     /// <summary>
-    /// Sets the road width despite the name; call before InitPosition for it to take effect.
+    /// Sets the road width; call before InitPosition for it to take effect.
     /// </summary>
-    public void InitGateWidth(float size)
+    public void InitRoadWidth(float size)
     {
         roadWidth = size;
     }
     
     public override void CopyObject(BallLR src)
     {
-        src.GetComponent<CoinLR>();
         base.CopyObject(src);
     }
 }

@@ -52,15 +52,15 @@ public class Gate : BallLR {
             // 밖에 보이는 면적이 몇이냐            
             var half = roadWidth * 0.5f;
             var width = half - MoveWidth - 1;
-            var y = half;
+            var centerX = half;
 
             var barrierW = gateWidth * 0.5f - gateSideSpace;
 
             width = half + gate.transform.localPosition.x - (barrierW);
-            y = -(half - width * 0.5f);
+            centerX = -(half - width * 0.5f);
 
             var posL = cubeL.transform.localPosition;
-            posL.x = y;
+            posL.x = centerX;
             cubeL.transform.localScale = new Vector3(width, cubeL.transform.localScale.y, cubeL.transform.localScale.z);
             cubeL.transform.localPosition = posL;
         }
@@ -70,22 +70,22 @@ public class Gate : BallLR {
             // 밖에 보이는 면적이 몇이냐            
             var half = roadWidth * 0.5f;
             var width = half - MoveWidth - 1;
-            var y = half;
+            var centerX = half;
 
             var barrierW = gateWidth * 0.5f - gateSideSpace;
 
             width = half - gate.transform.localPosition.x - (barrierW);
-            y = half - width * 0.5f;
+            centerX = half - width * 0.5f;
 
             var posR = cubeR.transform.localPosition;
-            posR.x = y;
+            posR.x = centerX;
 
             cubeR.transform.localScale = new Vector3(width, cubeR.transform.localScale.y, cubeR.transform.localScale.z);
             cubeR.transform.localPosition = posR;
         }
     }
 
-    public void InitGateWidth(float size) {
+    public void InitRoadWidth(float size) {
         roadWidth = size;
     }
 
@@ -108,29 +108,29 @@ public class Gate : BallLR {
         // 밖에 보이는 면적이 몇이냐
         var half = roadWidth * 0.5f;
         var width = half - MoveWidth - 1;
-        var y = half;
+        var centerX = half;
 
         var barrierW = gateWidth * 0.5f - gateSideSpace;
 
         width = half + destination - (barrierW);
-        y = -(half - width * 0.5f);
+        centerX = -(half - width * 0.5f);
 
         var scaleL = width;
-        var destL = y;
+        var destL = centerX;
 
         // 오른쪽
         // 밖에 보이는 면적이 몇이냐
         half = roadWidth * 0.5f;
         width = half - MoveWidth - 1;
-        y = half;
+        centerX = half;
 
         barrierW = gateWidth * 0.5f - gateSideSpace;
 
         width = half - destination - (barrierW);
-        y = half - width * 0.5f;
+        centerX = half - width * 0.5f;
 
         var scaleR = width;
-        var destR = y;
+        var destR = centerX;
 
         if (seq != null) {
             seq.Kill();

@@ -88,21 +88,21 @@ public class Map : MonoBehaviour {
                     } else if (names[0] == "GateLR") {
                         var entity = obj.GetComponent<Gate>();
                         if (entity != null) {
-                            entity.InitGateWidth(roadSize);
+                            entity.InitRoadWidth(roadSize);
                             entity.CopyObject(child.GetComponent<Gate>());
                             entity.Init();
                         }
                     } else if (names[0] == "AreaGimmick") {
                         var entity = obj.GetComponent<AreaGimmick>();
                         if (entity != null) {
-                            entity.InitGateWidth(roadSize);
+                            entity.InitRoadWidth(roadSize);
                             entity.CopyObject(child.GetComponent<AreaGimmick>());
                             entity.InitPosition();
                         }
                     } else if (names[0] == "CoinLR") {
                         var entity = obj.GetComponent<CoinLR>();
                         if (entity != null) {
-                            entity.InitGateWidth(roadSize);
+                            entity.InitRoadWidth(roadSize);
                             entity.CopyObject(child.GetComponent<CoinLR>());
                             entity.InitPosition();
                             entity.SetMove();
@@ -201,7 +201,7 @@ public class Map : MonoBehaviour {
                 } else if (obj.GetComponent<CoinLR>()) {
                     var entity = obj.GetComponent<CoinLR>();
                     if (entity != null) {
-                        entity.InitGateWidth(roadSize);
+                        entity.InitRoadWidth(roadSize);
                         entity.CopyObject(chi.GetComponent<CoinLR>());
                         entity.InitPosition();
                         entity.SetMove();
