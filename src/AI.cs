@@ -138,7 +138,7 @@ public class AI : Player
     /// </summary>
     /// <param name="obj"></param>
     /// <returns></returns>
-    private double GetTargetDistance(GameObject obj)
+    private double GetTargetPercent(GameObject obj)
     {
         // -1 is below any spline percent, so FixedUpdate treats an unresolvable target as already
         // passed and moves on.
@@ -305,14 +305,14 @@ public class AI : Player
     /// <returns>타겟의 로컬 X 위치</returns>
     private float OnMoveToBallGroup()
     {
-        List<Transform> blueBallPosList = new List<Transform>();
+        List<Transform> goodLanePosList = new List<Transform>();
         List<Transform> otherBallPosList = new List<Transform>();
 
         // 자식 0, 1, 2 foreach 0, 1, 2 순회
         for(int i = 0; i < curTarget.transform.childCount; i++)
         {
             Transform childTrans = curTarget.transform.GetChild(i);
-            bool isPosSetted = true;
+            bool isEmptyLane = true;
 
             for (int j = 0; j < childTrans.childCount; j++)
             {
@@ -322,20 +322,20 @@ public class AI : Player
                 {
                     if(childChildTrans.CompareTag(sphere.tag))
                     {
-                        blueBallPosList.Add(childTrans);
-                        isPosSetted = false;
+                        goodLanePosList.Add(childTrans);
+                        isEmptyLane = false;
                     }
                     else
                     {
                         otherBallPosList.Add(childTrans);
-                        isPosSetted = false;
+                        isEmptyLane = false;
                     }
                 }
             }
             
-            if(isPosSetted)
+            if(isEmptyLane)
             {
-                blueBallPosList.Add(childTrans);
+                goodLanePosList.Add(childTrans);
             }
         }
 
@@ -344,9 +344,9 @@ public class AI : Player
         // never exceeds 1.
         if(URandom.Range(0f, 1f) <= collectBallRate) // 상급 1, 중급 0.9, 하급 0.7
         {
-            if (blueBallPosList.Count == 0)
+            if (goodLanePosList.Count == 0)
                 return 0;
-            return blueBallPosList[URandom.Range(0, blueBallPosList.Count)].localPosition.x;
+            return goodLanePosList[URandom.Range(0, goodLanePosList.Count)].localPosition.x;
         }
         else
         {
@@ -529,30 +529,28 @@ public class AI : Player
         }
         else
         {
-            double distance = GetTargetDistance(curTarget);
+            double targetPercent = GetTargetPercent(curTarget);
             // The target is passed once the AI's percent reaches it. The next target is measured
             // from the current percent, and a -1 target makes that length span back to the map
             // start.
-            if (spline.result.percent >= distance)
+            if (spline.result.percent >= targetPercent)
             {
                 // 지나가는 공 or 점프박스 지나간 뒤 다음 타겟으로
                 NextTarget();
 
-                distance = GetTargetDistance(curTarget);
-                double dest = spline.computer.CalculateLength(spline.result.percent, distance);
-                float clampedTime = (float)dest;
+                targetPercent = GetTargetPercent(curTarget);
+                float distanceToTarget = (float)spline.computer.CalculateLength(spline.result.percent, targetPercent);
 
-                MoveToTarget(clampedTime);
+                MoveToTarget(distanceToTarget);
             }
             else
             {
-                double dest = spline.computer.CalculateLength(spline.result.percent, distance);
-                float clampDest = (float)dest;
+                float distanceToTarget = (float)spline.computer.CalculateLength(spline.result.percent, targetPercent);
 
                 // A new move starts only when none is pending, which in practice means only after
                 // a moving-ball move has finished.
                 if (seqMove == null)
-                    MoveToTarget(clampDest);
+                    MoveToTarget(distanceToTarget);
             }
         }
 

@@ -157,13 +157,13 @@ public class FxGainStar : MonoBehaviour
         textPoint.fontSize = 105;
         
         // Width is turned into screen pixels so it matches the world position of the word text.
-        var rect = UI.Instance.ingame.wordText.preferredWidth * UI.Instance.ingame.canvas.scaleFactor;
+        var wordWidth = UI.Instance.ingame.wordText.preferredWidth * UI.Instance.ingame.canvas.scaleFactor;
         var wordTextPos = UI.Instance.ingame.wordText.transform.position;
-        wordTextPos.x -= rect * 0.5f;
+        wordTextPos.x -= wordWidth * 0.5f;
         // Assumes letters of equal width. Slot centre is left edge + half a letter + index
         // letters, e.g. width 300, 5 letters, index 2: -150 + 30 + 120 = 0 from centre. An empty
         // target word divides by zero.
-        var charWidth = rect / WordManager.Instance.neededWord.Length;
+        var charWidth = wordWidth / WordManager.Instance.neededWord.Length;
         wordTextPos.x += charWidth * 0.5f;
         wordTextPos.x += charWidth * index;
         dcUtil.Log($"{UI.Instance.ingame.wordText.preferredWidth}");
@@ -188,7 +188,7 @@ public class FxGainStar : MonoBehaviour
             {
                 if (callback != null)
                     callback();
-                // The destroy is delayed 0.5 s after the full sequence (about 1.2 s), so the jump
+                // The destroy is delayed 0.5 s after the full sequence (about 1.3 s), so the jump
                 // always finishes.
                 if (bDestroy)
                 {

@@ -134,9 +134,9 @@ public class GameController : MonoSingleton<GameController>
             {
                 // Centimetres per inch. 0.4 cm at 326 dpi gives (int)(0.4 * 326 / 2.54) = 51 px. A
                 // dpi of 0 gives a threshold of 0.
-                float DPCM = 2.54f;
+                float CM_PER_INCH = 2.54f;
                 float THRESHOLD_CM = 0.4f;
-                es.pixelDragThreshold = (int)(THRESHOLD_CM * Screen.dpi / DPCM);
+                es.pixelDragThreshold = (int)(THRESHOLD_CM * Screen.dpi / CM_PER_INCH);
             }
         }
     }
