@@ -149,26 +149,26 @@ public class StageManager: MonoSingleton<StageManager>
 
 		// The set holds array references, so a cohort that maps several slots to the same array
 		// clones that array only once; cloning twice would replace clones with clones of clones.
-		HashSet<SplineComputer[]> list = new HashSet<SplineComputer[]>();
-		list.Add(endless_1_1);
-		list.Add(endless_1_2);
-		list.Add(endless_1_3);
-		list.Add(endless_1_4);
-		list.Add(endless_1_5);
-		list.Add(endless_2_1);
-		list.Add(endless_2_2);
-		list.Add(endless_2_3);
-		list.Add(endless_2_4);
-		list.Add(endless_1_5);
+		HashSet<SplineComputer[]> mapSets = new HashSet<SplineComputer[]>();
+		mapSets.Add(endless_1_1);
+		mapSets.Add(endless_1_2);
+		mapSets.Add(endless_1_3);
+		mapSets.Add(endless_1_4);
+		mapSets.Add(endless_1_5);
+		mapSets.Add(endless_2_1);
+		mapSets.Add(endless_2_2);
+		mapSets.Add(endless_2_3);
+		mapSets.Add(endless_2_4);
+		mapSets.Add(endless_1_5);
 
-		foreach (SplineComputer[] mapSet in list)
+		foreach (SplineComputer[] mapSet in mapSets)
 		{
 			for (int i = 0; i < mapSet.Length; i++)
 			{
 				// Each prefab entry is overwritten with its scene clone, so every later use of
 				// these arrays (pools, InitMaps, ApplyRoadMaterial) works on live instances, and
 				// calling LoadMaps twice would clone the clones.
-				SplineComputer clone = Instantiate(mapSet[i], this.transform, false) as SplineComputer;
+				SplineComputer clone = Instantiate(mapSet[i], this.transform, false);
 				mapSet[i] = clone;
 
 				if(mapSet[i].GetComponent<Map>())
@@ -186,21 +186,21 @@ public class StageManager: MonoSingleton<StageManager>
 	{
 		// Every pooled piece is released and hidden, and every copied piece (challenge and test
 		// pieces) destroyed, so a new run starts with nothing visible but the origin.
-		SplineComputer[][] test = new[] { endless_1_1, endless_1_2, endless_1_3, endless_1_4, endless_1_5, endless_2_1 , endless_2_2, endless_2_3, endless_2_4, endless_2_5};
-		for (int j = 0; j < test.Length; j++)
+		SplineComputer[][] mapSets = new[] { endless_1_1, endless_1_2, endless_1_3, endless_1_4, endless_1_5, endless_2_1 , endless_2_2, endless_2_3, endless_2_4, endless_2_5};
+		for (int j = 0; j < mapSets.Length; j++)
 		{
-			for (int i = 0; i < test[j].Length; i++)
+			for (int i = 0; i < mapSets[j].Length; i++)
 			{
-				if (test[j][i].GetComponent<Map>())
+				if (mapSets[j][i].GetComponent<Map>())
 				{
-					test[j][i].GetComponent<Map>().ReleaseTemp();
+					mapSets[j][i].GetComponent<Map>().ReleaseTemp();
 				}
-				test[j][i].gameObject.SetActive(false);
+				mapSets[j][i].gameObject.SetActive(false);
 			}
 		}
 		foreach (SplineComputer map in list)
 		{
-			if (map != null && map != origin && Array.TrueForAll(test, set => Array.IndexOf(set, map) < 0))
+			if (map != null && map != origin && Array.TrueForAll(mapSets, set => Array.IndexOf(set, map) < 0))
 			{
 				if (map.GetComponent<Map>())
 				{
@@ -837,7 +837,6 @@ public class StageManager: MonoSingleton<StageManager>
 	//------------------------------------------------------------------------------
 	SplineComputer GetTestPrefab()
 	{
-		List<SplineComputer> list = testMapList;
 		if (testMapList.Count == 0)
 		{
 			for (var i = 0; i < testMaps.Length; i++)
@@ -846,43 +845,43 @@ public class StageManager: MonoSingleton<StageManager>
 			}
 		}
 		// Picks without replacement, so every test map appears once before the list is refilled.
-		var idx = UnityEngine.Random.Range(0, list.Count);
-		SplineComputer prefab = list[idx];
-		list.RemoveAt(idx);
+		var idx = UnityEngine.Random.Range(0, testMapList.Count);
+		SplineComputer prefab = testMapList[idx];
+		testMapList.RemoveAt(idx);
 		return prefab;
 	}
 
 	//------------------------------------------------------------------------------
 	SplineComputer GetPrefab()
 	{
-		List<SplineComputer> list = null;
+		List<SplineComputer> pool = null;
 		switch (generateLevel)
 		{
 			case 2:
-				list = mapList2;
+				pool = mapList2;
 				break;
 			case 3:
-				list = mapList3;
+				pool = mapList3;
 				break;
 			case 4:
-				list = mapList4;
+				pool = mapList4;
 				break;
 			case 5:
-				list = mapList5;
+				pool = mapList5;
 				break;
 			default:
-				list = mapList1;
+				pool = mapList1;
 				break;
 		}
 
-		// Refills only pools that are empty, so the list chosen above is never empty when indexed
+		// Refills only pools that are empty, so the pool chosen above is never empty when indexed
 		// unless its source array is empty, in which case Random.Range returns 0 and indexing
 		// throws.
 		RefillMaplist();
 
-		var idx = UnityEngine.Random.Range(0, list.Count);
-		SplineComputer prefab = list[idx];
-		list.RemoveAt(idx);
+		var idx = UnityEngine.Random.Range(0, pool.Count);
+		SplineComputer prefab = pool[idx];
+		pool.RemoveAt(idx);
 		return prefab;
 	}
 
@@ -987,16 +986,16 @@ public class StageManager: MonoSingleton<StageManager>
 			origin.GetComponent<Map>().UpdateMaterial(false);
 		}
 
-		SplineComputer[][] test = new[] { endless_1_1, endless_1_2, endless_1_3, endless_1_4, endless_1_5, endless_2_1, endless_2_2, endless_2_3, endless_2_4, endless_2_5 };
-		for (int j = 0; j < test.Length; j++)
+		SplineComputer[][] mapSets = new[] { endless_1_1, endless_1_2, endless_1_3, endless_1_4, endless_1_5, endless_2_1, endless_2_2, endless_2_3, endless_2_4, endless_2_5 };
+		for (int j = 0; j < mapSets.Length; j++)
 		{
-			for (int i = 0; i < test[j].Length; i++)
+			for (int i = 0; i < mapSets[j].Length; i++)
 			{
 				// Only active pieces are recoloured; hidden ones get their material when they are
 				// next shown.
-				if (test[j][i].gameObject.activeSelf && test[j][i].GetComponent<Map>())
+				if (mapSets[j][i].gameObject.activeSelf && mapSets[j][i].GetComponent<Map>())
 				{
-					test[j][i].GetComponent<Map>().UpdateMaterial(false);
+					mapSets[j][i].GetComponent<Map>().UpdateMaterial(false);
 				}
 			}
 		}

@@ -114,8 +114,8 @@ public class TwoTrackManager : MonoSingleton<TwoTrackManager>{
 		GameLogic.gameMode = GameMode.TWOTRACK;
 		curInfo.OnStart();
 		MonoSingleton<StageManager>.Instance.Init ();
-		// Only one segment is built up front; EndReached builds the next copy of the same stage
-		// each time the spline ends.
+		// Only one segment is built up front; EndReached builds the stage's next segment, in
+		// order and starting over after the last, each time the spline ends.
 		MonoSingleton<StageManager>.Instance.GenerateChallengeMap(stageList[id - 1].stageList, 1);
 		MonoSingleton<StageManager>.Instance.ChangeOriginSize();
 		

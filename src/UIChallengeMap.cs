@@ -33,11 +33,11 @@ public class UIChallengeMap : MonoBehaviour
 		// Touch is blocked for the whole show; every path through the sequence callback must turn
 		// it back off, or the screen stays unresponsive.
 		MonoSingleton<UI>.Instance.blockTouch.gameObject.SetActive(true);
-		UIChallengeMapButton uichallengeMapButton = null;
+		UIChallengeMapButton scrollTarget = null;
 		for (int i = 0; i < this.buttons.Length; i++)
 		{
-			UIChallengeMapButton uichallengeMapButton2 = this.buttons[i];
-			uichallengeMapButton2.buttonNumber = i + 1;
+			UIChallengeMapButton button = this.buttons[i];
+			button.buttonNumber = i + 1;
 			if (MonoSingleton<StageManager>.Instance.bChallengeClear)
 			{
 				// Right after a clear, LastChallengeStage has already advanced, so the stage just
@@ -45,12 +45,12 @@ public class UIChallengeMap : MonoBehaviour
 				// LastChallengeStage 5 and index 3.
 				if (MonoSingleton<GameInfo>.Instance.LastChallengeStage - 2 == i)
 				{
-					this.lastClearStage = uichallengeMapButton2;
+					this.lastClearStage = button;
 				}
 			}
 			if (MonoSingleton<GameInfo>.Instance.LastChallengeStage - 1 < i)
 			{
-				uichallengeMapButton2.state = ChallengeState.LOCKED;
+				button.state = ChallengeState.LOCKED;
 			}
 			else if (MonoSingleton<GameInfo>.Instance.LastChallengeStage - 1 == i)
 			{
@@ -58,11 +58,11 @@ public class UIChallengeMap : MonoBehaviour
 				// unlock effect can later flip them in view.
 				if (MonoSingleton<StageManager>.Instance.bChallengeClear)
 				{
-					uichallengeMapButton2.state = ChallengeState.LOCKED;
-					this.nextStage = uichallengeMapButton2;
+					button.state = ChallengeState.LOCKED;
+					this.nextStage = button;
 					// When LastChallengeStage is 1 there is no previous button, so this stays null
 					// and no scroll-to happens.
-					uichallengeMapButton = this.lastClearStage;
+					scrollTarget = this.lastClearStage;
 					if (this.lastClearStage != null)
 					{
 						this.lastClearStage.state = ChallengeState.CURRENT;
@@ -71,15 +71,15 @@ public class UIChallengeMap : MonoBehaviour
 				}
 				else
 				{
-					uichallengeMapButton2.state = ChallengeState.CURRENT;
-					uichallengeMapButton = uichallengeMapButton2;
+					button.state = ChallengeState.CURRENT;
+					scrollTarget = button;
 				}
 			}
 			else
 			{
-				uichallengeMapButton2.state = ChallengeState.CLEAR;
+				button.state = ChallengeState.CLEAR;
 			}
-			uichallengeMapButton2.Init();
+			button.Init();
 		}
 		if (this.raceButtons != null)
 		{
@@ -92,25 +92,25 @@ public class UIChallengeMap : MonoBehaviour
 		if (component)
 		{
 			this.scrollRect.verticalNormalizedPosition = 0f;
-			if (uichallengeMapButton != null)
+			if (scrollTarget != null)
 			{
 				// Maps the button's local y to a normalized scroll value. Example: y = -1500,
-				// viewport 1000, content 3000 gives num = -1000, num2 = 2000, and (2000-1000)/2000
-				// = 0.5.
-				float num = uichallengeMapButton.transform.localPosition.y + this.scrollRect.viewport.rect.height * 0.5f;
-				float num2 = this.scrollRect.content.rect.height - this.scrollRect.viewport.rect.height;
-				float num3 = (num2 + num) / num2;
+				// viewport 1000, content 3000 gives curPos = -1000, contentHeight = 2000, and
+				// (2000-1000)/2000 = 0.5.
+				float curPos = scrollTarget.transform.localPosition.y + this.scrollRect.viewport.rect.height * 0.5f;
+				float contentHeight = this.scrollRect.content.rect.height - this.scrollRect.viewport.rect.height;
+				float normalised_y = (contentHeight + curPos) / contentHeight;
 				// Buttons near either end would give values outside 0..1, so the result is
 				// clamped.
-				if (num3 < 0f)
+				if (normalised_y < 0f)
 				{
-					num3 = 0f;
+					normalised_y = 0f;
 				}
-				else if (num3 > 1f)
+				else if (normalised_y > 1f)
 				{
-					num3 = 1f;
+					normalised_y = 1f;
 				}
-				this.scrollRect.verticalNormalizedPosition = num3;
+				this.scrollRect.verticalNormalizedPosition = normalised_y;
 			}
 			Transform child = component.GetChild(0);
 			if (bAnimate)
@@ -270,10 +270,10 @@ public class UIChallengeMap : MonoBehaviour
 		{
 			this.clouds[i].SetActive(false);
 		}
-		int num = (MonoSingleton<GameInfo>.Instance.LastChallengeStage - 1) / 9;
+		int hiddenClouds = (MonoSingleton<GameInfo>.Instance.LastChallengeStage - 1) / 9;
 		for (int j = 0; j < this.clouds.Length; j++)
 		{
-			if (num < j + 1)
+			if (hiddenClouds < j + 1)
 			{
 				this.clouds[j].SetActive(true);
 			}

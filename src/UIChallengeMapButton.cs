@@ -95,20 +95,20 @@ public class UIChallengeMapButton : MonoBehaviour
 		this.Init();
 		DOTween.Sequence().AppendCallback(delegate
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.fxObj, base.transform.parent);
-			if (gameObject != null)
+			GameObject fx = UnityEngine.Object.Instantiate<GameObject>(this.fxObj, base.transform.parent);
+			if (fx != null)
 			{
-				gameObject.SetActive(true);
+				fx.SetActive(true);
 				if (this.mode == GameMode.RACE)
 				{
 					// Race nodes offset the effect 10 units downward.
-					gameObject.transform.localPosition = base.transform.localPosition + Vector3.down * 10f;
+					fx.transform.localPosition = base.transform.localPosition + Vector3.down * 10f;
 				}
 				else
 				{
-					gameObject.transform.localPosition = base.transform.localPosition;
+					fx.transform.localPosition = base.transform.localPosition;
 				}
-				UnityEngine.Object.Destroy(gameObject, 1f);
+				UnityEngine.Object.Destroy(fx, 1f);
 			}
 		}).AppendInterval(0.5f).AppendCallback(delegate
 		{

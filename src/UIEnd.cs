@@ -425,19 +425,19 @@ public class UIEnd : MonoBehaviour {
 
 
 
-            Text[] imageArr;
+            Text[] texts;
 
-            imageArr = parent.transform.GetComponentsInChildren<Text>();
+            texts = parent.transform.GetComponentsInChildren<Text>();
 
 
 
-            for (int i = 0; i < imageArr.Length; i++)
+            for (int i = 0; i < texts.Length; i++)
 
             {
 
 
 
-                MyDebug.Log("字体父对象的名字是：" + imageArr[i].transform.parent.name + "字体的名字是：" + imageArr[i].transform.name + "字体是" + imageArr[i].text);
+                MyDebug.Log("字体父对象的名字是：" + texts[i].transform.parent.name + "字体的名字是：" + texts[i].transform.name + "字体是" + texts[i].text);
 
             }
 

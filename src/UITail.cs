@@ -81,13 +81,13 @@ MyDebug.Log("devlog--UITail--Show");
             {
                 // Subtracting one button width places the current button near the top of the view
                 // rather than the centre. Example: content 3000, viewport 1000, button y -800,
-                // width 200: y = -500, height2 = 2000, mix = 0.75, clamped to 0..1.
+                // width 200: curPos = -500, contentHeight = 2000, mix = 0.75, clamped to 0..1.
                 float height = curBtn.GetComponent<RectTransform>().rect.width; //skin image height
 
-                float y = curBtn.transform.localPosition.y + scrollRect.viewport.rect.height * 0.5f - height;
-                float height2 = scrollRect.content.rect.height - scrollRect.viewport.rect.height;
+                float curPos = curBtn.transform.localPosition.y + scrollRect.viewport.rect.height * 0.5f - height;
+                float contentHeight = scrollRect.content.rect.height - scrollRect.viewport.rect.height;
 
-                float mix = (height2 + y) / height2;
+                float mix = (contentHeight + curPos) / contentHeight;
                 if (mix < 0f) mix = 0f;
                 else if (mix > 1f) mix = 1f;
                 scrollRect.DOVerticalNormalizedPos(mix, 0.2f);
