@@ -14,9 +14,9 @@ public class Platform : MonoBehaviour {
         // 일단 자신이 얻은 만큼 점수를 획득
         if (Player.Instance.scoreType == Player.ScoreType.JUMP) {
             if( isPC ) {
-                int newScore = Player.Instance.BallScore;
-                GameInfo.Instance.IncreaseScore(newScore);
-                Player.Instance.ShowGainPoint(newScore, gameObject, false);
+                int point = Player.Instance.BallScore;
+                GameInfo.Instance.IncreaseScore(point);
+                Player.Instance.ShowGainPoint(point, gameObject, false);
                 UI.Instance.ingame.ShowPointAnimation();
             }
         }

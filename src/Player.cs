@@ -384,14 +384,14 @@ public class Player : MonoBehaviour
 	/// </summary>
 	public void LevelUp(){
 		if (GameLogic.gameMode == GameMode.LADDERGAME) {
-			int b = level - 1;
-			if (b < ballSpeed.Length) {
+			int speedIndex = level - 1;
+			if (speedIndex < ballSpeed.Length) {
 				// During a slow start only targetSpeed is stored; followSpeed itself is set
 				// elsewhere through AccelMove.
 				if (bSlowStart) {
-					targetSpeed = ballSpeed [b];
+					targetSpeed = ballSpeed [speedIndex];
 				} else {
-					spline.followSpeed = ballSpeed [b];
+					spline.followSpeed = ballSpeed [speedIndex];
 					rollSpeed += rollSpeedIncrement;
 				}
 			}
@@ -510,12 +510,12 @@ public class Player : MonoBehaviour
 	void ShowWindFx(){
 		fxWindObj.SetActive(true);
 		fxWindLevelObj[0].SetActive(true);
-		int level = this.Level - 2;
-		if(level < 0){
-			level = 0;
+		int windTier = this.Level - 2;
+		if(windTier < 0){
+			windTier = 0;
 		}
-		dcUtil.Log(level.ToString());
-		switch (level) {
+		dcUtil.Log(windTier.ToString());
+		switch (windTier) {
 		case 0:
 			fxWindLevelObj[0].GetComponent<ParticleSystem>().startSpeed = 15;
 			fxWindLevelObj[0].GetComponent<ParticleSystem>().emissionRate = 5;
@@ -669,10 +669,10 @@ public class Player : MonoBehaviour
 				if(map)
 					map.SetMiniMap();
 
-				var M = Instantiate(fxPlayerExplodeRing,transform);
-				M.transform.localPosition = new Vector3(ball.transform.localPosition.x,0.1f,0);
-				M.transform.localRotation = Quaternion.Euler(new Vector3(180,0,180));
-				Destroy(M,2);
+				var explodeRing = Instantiate(fxPlayerExplodeRing,transform);
+				explodeRing.transform.localPosition = new Vector3(ball.transform.localPosition.x,0.1f,0);
+				explodeRing.transform.localRotation = Quaternion.Euler(new Vector3(180,0,180));
+				Destroy(explodeRing,2);
 				if(isPlayer)
 					dcUtil.Vibrate(VibrateLevel.Heavy);
 			})
@@ -718,10 +718,10 @@ public class Player : MonoBehaviour
 			if(map)
 				map.SetMiniMap();
 
-			var M = Instantiate(fxPlayerExplodeRing,transform);
-			M.transform.localPosition = new Vector3(ball.transform.localPosition.x,0.1f,0);
-			M.transform.localRotation = Quaternion.Euler(new Vector3(180,0,180));
-			Destroy(M,2);
+			var explodeRing = Instantiate(fxPlayerExplodeRing,transform);
+			explodeRing.transform.localPosition = new Vector3(ball.transform.localPosition.x,0.1f,0);
+			explodeRing.transform.localRotation = Quaternion.Euler(new Vector3(180,0,180));
+			Destroy(explodeRing,2);
 			if(isPlayer)
 				dcUtil.Vibrate(VibrateLevel.Heavy);
 		})
@@ -764,10 +764,10 @@ public class Player : MonoBehaviour
 			if(map)
 				map.SetMiniMap();
 
-			var M = Instantiate(fxPlayerExplodeRing,transform);
-			M.transform.localPosition = new Vector3(ball.transform.localPosition.x,0.1f,0);
-			M.transform.localRotation = Quaternion.Euler(new Vector3(180,0,180));
-			Destroy(M,2);
+			var explodeRing = Instantiate(fxPlayerExplodeRing,transform);
+			explodeRing.transform.localPosition = new Vector3(ball.transform.localPosition.x,0.1f,0);
+			explodeRing.transform.localRotation = Quaternion.Euler(new Vector3(180,0,180));
+			Destroy(explodeRing,2);
 			if(isPlayer)
 				dcUtil.Vibrate(VibrateLevel.Heavy);
 		})
@@ -804,10 +804,10 @@ public class Player : MonoBehaviour
 			seqMoveZ = null;
 		}
 
-		var M = Instantiate(fxWind);
-		M.transform.position = transform.position;
-		M.transform.rotation = transform.rotation;
-		Destroy(M,2);
+		var windFx = Instantiate(fxWind);
+		windFx.transform.position = transform.position;
+		windFx.transform.rotation = transform.rotation;
+		Destroy(windFx,2);
 
 		float duDisplay = 0.5f;
 		float duHide = 1f;
@@ -963,7 +963,7 @@ public class Player : MonoBehaviour
 	/// so they still run. Revive resumes the paused ones with PlayAll.
 	/// </summary>
 	public virtual void Dead(bool bShowPlayerSplash){
-		float dieSpeed = 0.5f;
+		float dieDuration = 0.5f;
 		spline.followSpeed = 0;
 		IsLive = false;
 		tail.SetActive(false);
@@ -976,11 +976,11 @@ public class Player : MonoBehaviour
 
 		dcUtil.PlaySound(MonoSingleton<SoundFx>.Instance.death);
 
-		Camera.main.transform.DOShakePosition (dieSpeed, 2, 40, 90);
-		ball.transform.DOLocalMoveZ (-0.5f, dieSpeed);
-		// After dieSpeed (0.5 s) the splash plays if requested. One second later the screen goes
+		Camera.main.transform.DOShakePosition (dieDuration, 2, 40, 90);
+		ball.transform.DOLocalMoveZ (-0.5f, dieDuration);
+		// After dieDuration (0.5 s) the splash plays if requested. One second later the screen goes
 		// fully grey and the game ends.
-		DOTween.Sequence ().AppendInterval (dieSpeed).AppendCallback(()=>{
+		DOTween.Sequence ().AppendInterval (dieDuration).AppendCallback(()=>{
             if (bShowPlayerSplash) {
                 ShowPlayerSplash();
                 DOTween.Sequence()
@@ -1316,10 +1316,10 @@ public class Player : MonoBehaviour
 			seqMoveZ = null;
 		}
 
-		var M = Instantiate(fxWind);
-		M.transform.position = transform.position;
-		M.transform.rotation = transform.rotation;
-		Destroy(M,2);
+		var windFx = Instantiate(fxWind);
+		windFx.transform.position = transform.position;
+		windFx.transform.rotation = transform.rotation;
+		Destroy(windFx,2);
 
 		seqFov = DOTween.Sequence()
 			.Append(Camera.main.DOFieldOfView(90,0.2f))
@@ -1351,10 +1351,10 @@ public class Player : MonoBehaviour
 			seqMoveZ = null;
 		}
 
-		var M = Instantiate(fxWind);
-		M.transform.position = transform.position;
-		M.transform.rotation = transform.rotation;
-		Destroy(M,2);
+		var windFx = Instantiate(fxWind);
+		windFx.transform.position = transform.position;
+		windFx.transform.rotation = transform.rotation;
+		Destroy(windFx,2);
 
 		seqFov = DOTween.Sequence()
 			.Append(Camera.main.DOFieldOfView(90,0.1f))

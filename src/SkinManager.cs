@@ -60,11 +60,11 @@ public class SkinTable
     {
         // With value 0 this divides by zero; the float result is not clamped below 1 when it is
         // NaN.
-        float _count = (float)MonoSingleton<GameInfo>.Instance.GetAchieveGameStat(type) / (float)value;
-        if (_count > 1)
-            _count = 1;
+        float rate = (float)MonoSingleton<GameInfo>.Instance.GetAchieveGameStat(type) / (float)value;
+        if (rate > 1)
+            rate = 1;
 
-        return _count;
+        return rate;
     }
 
     /// <summary>
@@ -104,9 +104,9 @@ public class SkinTable
     /// </summary>
     public bool IsUnlocked(int id=-1)
     {
-        string levelname = string.Format("SKIN_{0}", id < 0 ? key:id);
-        int level = PlayerPrefs.GetInt(levelname, 0);
-        return level == 1;
+        string prefKey = string.Format("SKIN_{0}", id < 0 ? key:id);
+        int stored = PlayerPrefs.GetInt(prefKey, 0);
+        return stored == 1;
     }
 
     /// <summary>
@@ -249,8 +249,8 @@ public class SkinManager : MonoSingleton<SkinManager>
     public SkinInfo[] skinTestList;
 
     /// <summary>
-    /// Init runs before the cohort check below, so the first skin comes from skinList while
-    /// skinTestList is not yet in use.
+    /// In the NEW_SKINS(V3.7) cohort Init itself takes skinTestList, and the loop below frees
+    /// every skin.
     /// </summary>
     private void Start()
     {
@@ -439,10 +439,10 @@ public class SkinManager : MonoSingleton<SkinManager>
         {
             if (i == (day - 1))
             {
-                int skinIdx = hiddenList[i];
-                var table = GetTable(skinIdx);
-                if (table != null)
-                    table.ConfirmUnlock();
+                int hiddenSkinId = hiddenList[i];
+                var skinTable = GetTable(hiddenSkinId);
+                if (skinTable != null)
+                    skinTable.ConfirmUnlock();
                 break;
             }
         }

@@ -17,10 +17,10 @@ public class WordLR : BallLR {
 		
 		ball = Instantiate(wordObject, transform);
 		
-        WordObject _worldObject = ball.GetComponent<WordObject>();
-        if (_worldObject != null) {
-			_worldObject.character = character;
-			_worldObject.colorType = colorType;
+        WordObject wordObj = ball.GetComponent<WordObject>();
+        if (wordObj != null) {
+			wordObj.character = character;
+			wordObj.colorType = colorType;
 		}
 		
 		if (MonoSingleton<GameLogic>.Instance != null) {
