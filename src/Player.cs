@@ -574,7 +574,7 @@ public class Player : MonoBehaviour
 		// rollSpeed is rescaled by speed / ballSpeed[0]. Example: with ballSpeed[0] = 70,
 		// rollSpeed 2 and speed 140, rollSpeed becomes 4. This is applied to the current
 		// rollSpeed, so repeated calls compound.
-		this.rollSpeed = (float)speed / ballSpeed[0] * this.rollSpeed;
+		this.rollSpeed = speed / ballSpeed[0] * this.rollSpeed;
 		spline.followSpeed = speed;
 		dcUtil.Log(string.Format("SetSpeed = {0}", speed));
 	}
