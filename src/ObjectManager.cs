@@ -152,8 +152,8 @@ public class ObjectManager : MonoSingleton<ObjectManager>
             // Each pool name needs an entry in prefabDict, or this throws KeyNotFoundException.
             pool.prefab = GetPrefab(key.Key);
             pool.poolItemName = key.Key;
-            // usePreShow is true on the first Init and again after SkinManager.SetSkin sets it; it is
-            // cleared below, so other Inits skip the delayed hide.
+            // usePreShow is true on the first Init and again after SkinManager.SetSkin sets it;
+            // it is cleared below, so other Inits skip the delayed hide.
             pool.Initialize(pool.transform);
 
         }
