@@ -74,7 +74,7 @@ public class Map : MonoBehaviour {
                             entity.SetWidth(roadWidth);
                             entity.CopyObject(child.GetComponent<WordLR>());
                         }
-                    } else if (obj.CompareTag("WordObject")) {
+                    } else if (obj.GetComponent<WordObject>()) {
                         var entity = obj.GetComponent<WordObject>();
                         if (entity != null) {
                             entity.CopyObject(child.GetComponent<WordObject>());

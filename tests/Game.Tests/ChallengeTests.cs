@@ -168,6 +168,18 @@ public class ChallengeTests : GameTest
         Assert.True(Ui.challengeComplete.gameObject.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("WORD_1"));
         Assert.Equal(32, GameInfo.Instance.LastChallengeStage);
+
+        // The next word stage takes the same pooled letters back and spells its own word.
+        Click("GameLogic.OnGoMain");
+        Wait(5);
+        Ui.challengeMap.buttons[31].OnSelect();
+        Click("UIPopupChallengeStart.OnYes");
+        Wait(0.5f);
+        Click("GameLogic.OnStart");
+        Assert.Equal("BALL", Ui.ingame.wordText.text);
+        Wait(10);
+        Assert.True(Ui.challengeComplete.gameObject.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("WORD_2"));
         NoErrors();
     }
 
