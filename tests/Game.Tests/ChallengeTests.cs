@@ -172,10 +172,7 @@ public class ChallengeTests : GameTest
         // The next word stage takes the same pooled letters back and spells its own word.
         Click("GameLogic.OnGoMain");
         Wait(5);
-        Ui.challengeMap.buttons[31].OnSelect();
-        Click("UIPopupChallengeStart.OnYes");
-        Wait(0.5f);
-        Click("GameLogic.OnStart");
+        PlayStage(32);
         Assert.Equal("BALL", Ui.ingame.wordText.text);
         Wait(10);
         Assert.True(Ui.challengeComplete.gameObject.activeSelf);
